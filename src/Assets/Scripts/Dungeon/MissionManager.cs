@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using UnityEngine;
+using QuareVia;
+using FunSpawn;
+using FunTileCore;
+using FunXml;
+
+namespace Dungeon {
+public interface MissionTemplate {
+  string name { get; }
+  MissionItem Create(int index,int level,RegionData region,List<ArenaInterface> arenas);
+  MissionItem Load(int index,MissionSave save);
+}
+}

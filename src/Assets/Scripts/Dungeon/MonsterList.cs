@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dungeon {
+public interface MonsterListInterface {
+  string name { get; }
+  List<MonsterEntry> GetListItems();
+}
+}

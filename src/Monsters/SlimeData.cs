@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dungeon
+{
+    public class SlimeData : ScriptableObject, MonsterTemplate
+    {
+        [SerializeField] private SlimeSpecies       m_species;
+        [SerializeField] private SpeciesTune        m_speciesTune;
+
+        [SerializeField] private List<ScriptableObject> m_drops;
+
+        public SlimeSpecies slime { get { return m_species; } }
+
+        public MonsterTemplate template { get { return this; } }
+
+        string MonsterTemplate.key { get { return GetType().Name + ":" + name; } }
+
+        MonsterName MonsterTemplate.displayName { get { return m_speciesTune.displayName; } }
+
+        string MonsterTemplate.description { get { return m_speciesTune.GetDescription(m_species.data.description); } }
+
+        bool MonsterTemplate.scarce { get { return m_speciesTune.scarce; } }
+
+        float MonsterTemplate.scale { get { return m_species.data.scale * m_speciesTune.scale; } }
+
+        IEnumerable<AspectTune> MonsterTemplate.resists { get { return m_species.data.resists; } }
+
+        int MonsterTemplate.moveChance { get { return 100; } }
+
+        SpeciesInterface MonsterTemplate.species { get { return m_species; } }
+
+        MonsterEntry MonsterTemplate.GetEntry()
+        {
+            return new MonsterEntry(this, GetTraits(), GetMelees());
+        }
+
+        MonsterName MonsterTemplate.GenerateName()
+        {
+            if (template.scarce)
+            {
+                Debug.LogWarning("Slime scarce name not overwritten: " + template.displayName);
+                return template.displayName;
+            }
+
+            return m_species.data.GenerateName();
+        }
+
+        MonsterInterface MonsterTemplate.Instantiate(MonsterEntry entry, MonsterName named)
+        {
+            SlimeModel model = m_species.InstantiateModel();
+            model.SetLayer("Small");
+
+            SlimeInstance monster = new SlimeInstance(entry, named, this, model);
+            return monster;
+        }
+
+        public Attributes GetTraits()
+        {
+            Attributes attributes = m_species.data.GetBaseTraits();
+            m_speciesTune.TuneTraits(attributes);
+            return attributes;
+        }
+
+        public List<Melee> GetMelees()
+        {
+            List<Melee> melees = m_species.data.GetBaseMelees();
+            m_speciesTune.ApplyMelees(melees, name);
+            return melees;
+        }
+
+        public void AddDrops(List<ScriptableObject> drops)
+        {
+            for (int i = 0; i < m_drops.Count; i++)
+            {
+                ScriptableObject item = m_drops[i];
+                if (item != null)
+                {
+                    drops.Add(item);
+                }
+                else
+                {
+                    Debug.LogError("SlimeData " + name + " drop empty: " + i);
+                }
+            }
+        }
+
+        string MonsterTemplate.name { get { return name; } }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using QuareVia;
+
+namespace Dungeon {
+	public class LevelUpModel : PopupModel {
+		[SerializeField, Header ("UI")]
+		Text						m_details;
+		[SerializeField]		Text						m_skillName;
+		[SerializeField]		Image						m_skillIcon;
+		[SerializeField]		Text						m_skillReady;
+		[SerializeField]		Text						m_maxLevel;
+
+		public void Open (Player player)
+		{
+            PlunderData factory;
+			m_details.text = player.vocationData.GetLevelAdjustments (player.level, out factory);
+			InitializePopup ("Level " + player.level, null, Close.YES);
+            if (factory != null) {
+                m_skillName.text = factory.GetDisplayName (null);
+                m_skillIcon.sprite = factory.uiSprite;
+                m_skillIcon.enabled = true;
+                m_skillReady.enabled = true;
+            } else {
+                m_skillName.text = "Skills Raised";
+                m_skillIcon.enabled = false;
+                m_skillReady.enabled = false;
+            }
+			m_maxLevel.enabled = player.level >= 10;
+			DoOpen ();
+		}
+	}
+}
