@@ -1,0 +1,111 @@
+// Stand-in for Unity: UnityEvents. Persistent calls (set in data files: a target object, a method, an optional argument)
+// and listeners added at run time are both called by Invoke.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.Events
+{
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string method;
+        public string argument;
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField] internal List<PersistentCall> m_calls = new List<PersistentCall>();
+
+        public int GetPersistentEventCount()
+        {
+            return m_calls.Count;
+        }
+
+        // A persistent call passes its own argument when it has one, else the event's arguments.
+        internal void InvokePersistent(object[] args)
+        {
+            foreach (PersistentCall call in m_calls.ToArray())
+            {
+                if (Object.IsNull(call.target) || string.IsNullOrEmpty(call.method))
+                    continue;
+                MethodInfo target = null;
+                object[] pass = null;
+                foreach (MethodInfo m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    if (m.Name != call.method)
+                        continue;
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (call.argument != null && ps.Length == 1)
+                    {
+                        target = m;
+                        pass = new object[] { Serializer.ParseValue(call.argument, ps[0].ParameterType) };
+                        break;
+                    }
+                    if (call.argument == null && ps.Length == args.Length)
+                    {
+                        target = m;
+                        pass = args;
+                        break;
+                    }
+                    if (ps.Length == 0 && target == null)
+                    {
+                        target = m;
+                        pass = new object[0];
+                    }
+                }
+                if (target == null)
+                {
+                    Debug.LogError("UnityEvent method missing: " + call.target.GetType().Name + "." + call.method);
+                    continue;
+                }
+                try
+                {
+                    target.Invoke(call.target, pass);
+                }
+                catch (TargetInvocationException exception)
+                {
+                    Debug.LogException(exception.InnerException ?? exception);
+                }
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        private readonly List<Action> m_listeners = new List<Action>();
+
+        public void AddListener(Action call)
+        {
+            m_listeners.Add(call);
+        }
+
+        public void Invoke()
+        {
+            InvokePersistent(new object[0]);
+            foreach (Action listener in m_listeners.ToArray())
+                listener();
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        private readonly List<Action<T0>> m_listeners = new List<Action<T0>>();
+
+        public void AddListener(Action<T0> call)
+        {
+            m_listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent(new object[] { arg0 });
+            foreach (Action<T0> listener in m_listeners.ToArray())
+                listener(arg0);
+        }
+    }
+}
