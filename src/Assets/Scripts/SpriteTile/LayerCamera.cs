@@ -13,15 +13,15 @@ namespace SpriteTile
 		private Camera m_camera = null;
 		private int m_border = 0;
 		
-		private Int2 m_viewSize = Int2.zero; // size of the viewable part of the map in tiles
-		private Int2 m_lastCamPos = Int2.zero; // last trigger point position [ x[0, width] y[0, height] ]
+		private Int2 m_viewSize = Int2.ZERO; // size of the viewable part of the map in tiles
+		private Int2 m_lastCamPos = Int2.ZERO; // last trigger point position [ x[0, width] y[0, height] ]
 		
 		private float m_lastCameraZ = 0;
 		private float m_lastCameraSize = 0;
 		
-		private Int2 m_lowerLeft = Int2.zero; // lower/left of map [ x[-inf, inf] y[-inf, inf] ]
-		private Int2 m_clampLowerLeft = Int2.zero; // lower/left of map [ x[0, width] y[0, height] ]
-		private Int2 m_clampUpperRight = Int2.zero; // upper/right of map [ x[-inf, inf] y[-inf, inf] ]
+		private Int2 m_lowerLeft = Int2.ZERO; // lower/left of map [ x[-inf, inf] y[-inf, inf] ]
+		private Int2 m_clampLowerLeft = Int2.ZERO; // lower/left of map [ x[0, width] y[0, height] ]
+		private Int2 m_clampUpperRight = Int2.ZERO; // upper/right of map [ x[-inf, inf] y[-inf, inf] ]
 		
 		private List<List<LayerSprites>> m_sprites = new List<List<LayerSprites>>();
 		
