@@ -8,6 +8,11 @@ namespace FunTileCore
         public const uint TILE_INVALID = 0x7fe;
         public const uint TILE_MAXIMUM = TILE_INVALID - 1;
 
+        //role ids share the tile index bits of the "Roles" submap
+        public const uint WORLD_ROLE = TILE_EMPTY;      //no role
+        public const uint ALL_ROLE = TILE_INVALID;      //any role
+        public const int MAX_ROLES = (int)TILE_MAXIMUM + 1;
+
         public const float ROTATION_STEP = 360.0f / 32.0f;    //11.25
 
         //11 bits for a tile index => 2048 tiles => TILE_EMPTY and TILE_INVALID occupy the last 2

@@ -195,8 +195,8 @@ namespace Dungeon
                 //rotate (50% chance)
                 IntRect origin;
                 blockStack.GetTileRect(blockIndex, out origin);
-                TileMap.Rotation rotation = (rotate && Random.Range(0, 2) != 0) ? TileMap.Rotation.X_LEFT
-                    : TileMap.Rotation.NONE;
+                TileMap.Rotation rotation = (rotate && Random.Range(0, 2) != 0) ? TileMap.Rotation.ANGLE_90
+                    : TileMap.Rotation.ANGLE_0;
 
                 //add to level stack
                 blockStack.SetLevelBlock(0, levelY, rotation, origin, levelStack);
