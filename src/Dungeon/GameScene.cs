@@ -425,7 +425,7 @@ namespace Dungeon
         /// Pathing data.
         /// </summary>
         int m_arenaPathRange = 0;
-        PathData.Vision m_arenaPathFOV = PathData.Vision.FOV_FULL;
+        PathData.Vision m_arenaPathFOV = PathData.Vision.FOV_360;
 
         /// <summary>
         /// Map zoom distance.
