@@ -159,6 +159,20 @@ namespace UnityEngine
             name = source.name;
             shaderKeywords = (string[])source.shaderKeywords.Clone();
         }
+
+        public Material(Shader shader)
+        {
+            name = shader.name;
+        }
+    }
+
+    // Shaders are known by name only: nothing is drawn.
+    public class Shader : Object
+    {
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
     }
 
     public class Mesh : Object

@@ -1,0 +1,9 @@
+namespace Dungeon
+{
+	// Layer arguments of TileManager.InitializeLevel for roads: the values a dungeon passes (Dungeon.cs)
+	public static class MapLayer
+	{
+		public const int LEVEL = 2;
+		public const int BLOB = 0;
+	}
+}
