@@ -82,7 +82,7 @@ namespace Dungeon
             float m_rotation;
 
             SpriteCache m_spriteCache = null;
-            TransformCache m_transformCache = null;
+            TransformCache m_transformCache = TransformCache.reset;
 
             int m_animDelay = 0;
 

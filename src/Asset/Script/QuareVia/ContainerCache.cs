@@ -25,7 +25,7 @@ namespace QuareVia {
                 s_containerPool.InitializePool(initialSize, expandSize);
             }
 
-            public static ContainerCache TakeFrom(string name, ContainerCache parent) {
+            public static ContainerCache TakeFrom(string name, ContainerCache parent = null) {
                 if (s_containerPool == null) {
                     Debug.LogError("ContainerCache pool uninitialized");
                     return null;
