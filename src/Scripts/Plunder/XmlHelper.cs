@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Xml;
-using UnityEngine;
 
 namespace QuareVia {
 public static class XmlHelper {
@@ -36,27 +35,14 @@ public static class XmlHelper {
     public static bool GetAttributeInt(XmlElement element, string name, out int value) {
         string text;
         value = 0;
-        if (!GetAttributeString(element, name, out text)) {
-            return false;
-        }
-        if (!int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value)) {
-            Debug.LogError("Xml attribute not an integer: " + name + "=" + text);
-            return false;
-        }
-        return true;
+        return GetAttributeString(element, name, out text) &&
+            int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
     }
 
     public static bool GetAttributeBoolean(XmlElement element, string name, out bool value) {
         string text;
         value = false;
-        if (!GetAttributeString(element, name, out text)) {
-            return false;
-        }
-        if (!bool.TryParse(text, out value)) { // bool.ToString() writes "True"/"False"
-            Debug.LogError("Xml attribute not a boolean: " + name + "=" + text);
-            return false;
-        }
-        return true;
+        return GetAttributeString(element, name, out text) && bool.TryParse(text, out value); // reads bool.ToString()'s "True"/"False"
     }
 }
 }

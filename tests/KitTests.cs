@@ -1,0 +1,167 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using Dungeon;
+using FunTileCore;
+using QuareVia;
+using SpriteTile;
+using UnityEngine;
+using Xunit;
+
+// The tile, path and save kit (QuareVia, SpriteTile, FunTileCore) through the game's own callers.
+public class KitTests
+{
+    static readonly Int2 s_start = new Int2(0, 0);
+    static readonly Int2 s_goal = new Int2(4, 0);
+
+    static PathList FindPath(HashSet<Int2> blocked, float range)
+    {
+        // as Monster.StartNewAction: from its cell to the player's, blocked cells refused by the validator
+        PathData data = new PathData(new MapPathStep(s_start, null, 0f), new MapPathStep(s_goal, null, 0f),
+            step => Open(blocked, ((MapPathStep)step).pos), range, PathData.Vision.FOV_270);
+        return PathList.FindPath(data);
+    }
+
+    static bool Open(HashSet<Int2> blocked, Int2 pos)
+    {
+        return !blocked.Contains(pos) && Mathf.Abs(pos.x) <= 6 && Mathf.Abs(pos.y) <= 6; // a 13 x 13 map
+    }
+
+    static HashSet<Int2> Wall()
+    {
+        HashSet<Int2> wall = new HashSet<Int2>();
+        for (int y = -2; y <= 2; y++)
+        {
+            wall.Add(new Int2(2, y));
+        }
+        return wall;
+    }
+
+    [Fact]
+    public void PathGoesRoundAWallAndStopsBesideABlockedGoal()
+    {
+        HashSet<Int2> blocked = Wall();
+        PathList path = FindPath(blocked, 0f);
+        Assert.Equal(s_goal, ((MapPathStep)path.lastStep).pos);
+        Assert.Equal(7.6f, path.totalCost, 3); // (0,0) to (2,3) to (4,0): 3.8 + 3.8
+        Int2 pos = s_goal;
+        for (MapPathStep step = (MapPathStep)path.lastStep.previous; step != null; step = (MapPathStep)step.previous)
+        {
+            Assert.DoesNotContain(step.pos, blocked);
+            Assert.True(step.pos.PathDistanceTo(pos) <= 1.5f);
+            pos = step.pos;
+        }
+        Assert.Equal(s_start, pos);
+
+        // the goal is an occupied cell: the best partial path ends beside it (Monster checks distance <= 1.5)
+        blocked.Add(s_goal);
+        path = FindPath(blocked, 0f);
+        Assert.NotEqual(s_goal, ((MapPathStep)path.lastStep).pos);
+        Assert.True(path.lastStep.distance <= 1.5f);
+
+        // never past the range; no path when no step gets nearer
+        Assert.True(FindPath(blocked, 3f).totalCost <= 3f);
+        foreach (Int2 dir in new[] { Int2.UP, Int2.DOWN, Int2.LEFT, Int2.RIGHT, Int2.UP_LEFT, Int2.UP_RIGHT, Int2.DOWN_LEFT, Int2.DOWN_RIGHT })
+        {
+            blocked.Add(s_start + dir);
+        }
+        Assert.Null(FindPath(blocked, 0f));
+    }
+
+    [Fact]
+    public void CollidersFollowTheTilesAndTheGameSetsAndClearsItsBits()
+    {
+        TileSet tileSet = ScriptableObject.CreateInstance<TileSet>();
+        tileSet.AddTile(Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero, 1f), 0);
+        tileSet.GetTileData(0).SetCollider(true);
+        TileStack stack = ScriptableObject.CreateInstance<TileStack>();
+        stack.InitializeStack(tileSet, 5, 5, 5);
+        while (stack.submapCount <= GameScene.CEILING_DEPTH + 1)
+        {
+            stack.AddSubmap(null);
+        }
+        stack.GetSubmap(GameScene.WALL_DEPTH).SetCell(1, 1, 0, 0f);
+
+        TileManager manager = new GameObject("TileManager").AddComponent<TileManager>();
+        manager.InitializeLevel(stack, 1f, new Camera[0], 2, 0);
+        TileLayer layer = manager.tileLayer;
+        Int2 wall = new Int2(1, 1), floor = new Int2(2, 2);
+        Assert.Equal(GameScene.WALL_COLLIDER_MASK, layer.GetColliders(wall));
+        Assert.Equal(0, layer.GetColliders(floor));
+        Assert.NotEqual(0, layer.GetColliders(new Int2(-1, 2)) & GameScene.MOVE_COLLIDER_MASK);
+
+        // Character.SetMapCollider / Door.ListAdd
+        layer.SetCollider(floor, GameScene.PIECE_COLLIDER_DEPTH, true);
+        Assert.Equal(GameScene.PIECE_COLLIDER_MASK, layer.GetColliders(floor));
+        layer.SetCollider(floor, GameScene.PIECE_COLLIDER_DEPTH, false);
+        Assert.Equal(0, layer.GetColliders(floor));
+        layer.SetColliderBlock(new Int2(3, 1), new Int2(1, 1), GameScene.DOOR_COLLIDER_DEPTH, true);
+        Assert.Equal(GameScene.WALL_COLLIDER_MASK | GameScene.DOOR_COLLIDER_MASK, layer.GetColliders(wall));
+        Assert.Equal(GameScene.DOOR_COLLIDER_MASK, layer.GetColliders(new Int2(3, 1)));
+        Assert.Equal(0, layer.GetColliders(new Int2(4, 1)));
+
+        // MapModel.SetLineOfSight / FovShadow: the cell is a cursor that positions move
+        ColliderCell cell = layer.GetColliderCell(floor);
+        cell.SetCollider(GameScene.VISIBLE_COLLIDER_MASK);
+        Assert.Equal(GameScene.VISIBLE_COLLIDER_MASK, layer.GetColliders(floor));
+        Assert.Equal(GameScene.WALL_COLLIDER_MASK | GameScene.DOOR_COLLIDER_MASK, cell.GetCollider(wall));
+        cell.SetCollider(GameScene.VISIBLE_COLLIDER_MASK);
+        Assert.NotEqual(0, layer.GetColliders(wall) & GameScene.VISIBLE_COLLIDER_MASK);
+        cell.ResetCollider(floor, GameScene.VISIBLE_COLLIDER_MASK);
+        Assert.Equal(floor, cell.pos);
+        Assert.Equal(0, cell.GetCollider());
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void SavesReadBackWhatTheyWrite(bool autoUse)
+    {
+        ReadySave ready = new ReadySave
+        {
+            autoUse = autoUse,
+            plunder = new PlunderSave { type = "Potion", variant = null, degrade = -3, uses = 2, gold = 1500, ruby = 0 }
+        };
+        XmlDocument xml = new XmlDocument();
+        xml.AppendChild(ready.GetXml(xml, "ready"));
+        string path = Path.Combine(Path.GetTempPath(), "kit-" + System.Guid.NewGuid() + ".txt");
+        xml.Save(path);
+        Assert.True(FileHelper.FileExists(path));
+        XmlElement read = (XmlElement)XmlHelper.OpenDocument(path).FirstChild;
+        FileHelper.FileDelete(path);
+        Assert.False(FileHelper.FileExists(path));
+
+        ReadySave back = ReadySave.ParseXml(read, "ready");
+        Assert.Equal(autoUse, back.autoUse);
+        Assert.Equal(new object[] { "Potion", "", -3, 2, 1500, 0 },
+            new object[] { back.plunder.type, back.plunder.variant, back.plunder.degrade, back.plunder.uses, back.plunder.gold, back.plunder.ruby });
+
+        // a value that does not parse, or a missing attribute, makes the save unreadable
+        XmlElement plunder = (XmlElement)read.FirstChild;
+        plunder.SetAttribute("uses", "two");
+        Assert.Null(PlunderSave.ParseXml(plunder, "plunder"));
+        plunder.RemoveAttribute("uses");
+        Assert.Null(PlunderSave.ParseXml(plunder, "plunder"));
+    }
+
+    [Fact]
+    public void BlocksAreClampedToTheMap()
+    {
+        TileMap map = new TileMap("map", 4, 3, BoolReset.RESET);
+        map.SetBlockTile(5, -2, 2, 1, 7u); // corners in any order, partly off the map
+        for (int y = 0; y < 3; y++)
+        {
+            for (int x = 0; x < 4; x++)
+            {
+                Assert.Equal(x >= 2 && y <= 1 ? 7u : TileData.TILE_EMPTY, map.GetTile(x, y));
+            }
+        }
+
+        TileMap block = map.GetBlock(3, 2, -1, 0);
+        Assert.Equal(new[] { 4, 3 }, new[] { block.cellWidth, block.cellHeight });
+        Assert.False(map.CopyBlock(1, 0, TileMap.Rotation.ANGLE_0, block, new IntRect(0, 0, 4, 3))); // would not fit
+        map.SetTile(3, 1, TileData.TILE_EMPTY);
+        Assert.True(map.CopyBlock(0, 0, TileMap.Rotation.ANGLE_0, block, new IntRect(-2, 0, 9, 9)));
+        Assert.Equal(7u, map.GetTile(3, 1));
+    }
+}
