@@ -159,6 +159,11 @@ namespace UnityEngine
             name = source.name;
             shaderKeywords = (string[])source.shaderKeywords.Clone();
         }
+
+        // Shader properties draw nothing here: there is no renderer.
+        public void SetFloat(string name, float value)
+        {
+        }
     }
 
     public class Mesh : Object

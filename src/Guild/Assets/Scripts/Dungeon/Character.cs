@@ -6,6 +6,7 @@ using FunSound;
 
 namespace Dungeon {
 	public abstract class Character : Piece {
+		public const int MAXIMUM_LEVEL = Player.PLAYER_LEVEL_MAX;
 		private const int STEP_SOUNDS_MAX = 2;
 		private System.Random m_randRoll;
 		private AnimationModel m_animationModel;
