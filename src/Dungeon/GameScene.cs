@@ -1295,7 +1295,7 @@ namespace Dungeon
         /// </summary>
         void PopupEvent(OverlayInterface overlay, InterfaceStack.OverlayState state, int depth)
         {
-            if (state == InterfaceStack.OverlayState.CLOSED && depth == 1)
+            if (state == InterfaceStack.OverlayState.POP && depth == 1)
             {
                 // Begin new menu.
                 m_menuModel.ResetInputs();

@@ -50,7 +50,7 @@ namespace Dungeon {
 		}
 		public void ButtonAmbient (float value)
 		{
-			if (m_combatMode != GameScene.Combat.ONGOING) {
+			if (m_combatMode != GameScene.Combat.NONE) {
 				SettingScene.SetVolume (Master.Mixer.AMBIENT, value, 0);
 			} else {
 				SettingScene.SetVolumeAndFade (Master.Mixer.AMBIENT, value, 0);

@@ -17,7 +17,7 @@ namespace QuareVia
 		private Handler m_optionOneHandler;
 		private Close m_optionOneClose;
 
-		public void Open(string heading, string details, Handler handler, Color color, string text, Close close, Handler exitHandler, Close exitClose)
+		public void Open(string heading, string details, Handler handler, Color color, string text, Close close, Handler exitHandler = null, Close exitClose = Close.YES)
 		{
 			InitializePopup(heading, exitHandler, exitClose);
 			InitializeOne(details, handler, color, text, close);

@@ -17,7 +17,7 @@ namespace QuareVia
 		private Handler m_optionTwoHandler;
 		private Close m_optionTwoClose;
 
-		public void Open(string heading, string details, Handler handlerOne, Color colorOne, string textOne, Close closeOne, Handler handlerTwo, Color colorTwo, string textTwo, Close closeTwo, Handler exitHandler, Close exitClose)
+		public void Open(string heading, string details, Handler handlerOne, Color colorOne, string textOne, Close closeOne, Handler handlerTwo, Color colorTwo, string textTwo, Close closeTwo, Handler exitHandler = null, Close exitClose = Close.YES)
 		{
 			InitializePopup(heading, exitHandler, exitClose);
 			InitializeOne(details, handlerOne, colorOne, textOne, closeOne);
