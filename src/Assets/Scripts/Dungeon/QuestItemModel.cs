@@ -52,14 +52,14 @@ namespace Dungeon
 			m_onSelect = onSelect;
 			if(m_quest != null)
 			{
-				m_reward = m_quest.data.GetReward(vocation, (m_quest.state == QuestNode.State.COMPLETE) ? QuestData.View.COMPLETE : QuestData.View.DEFAULT);
+				m_reward = m_quest.data.GetReward(vocation, (m_quest.state == QuestNode.State.COMPLETE) ? QuestData.View.COMPLETION : QuestData.View.DESCRIPTION);
 				m_itemButton.targetInteractable = true;
 				m_index.text = (m_quest.index + 1).ToString();
 				m_index.color = Color.white;
 				m_name.text = m_quest.data.title;
 				m_levelText.text = m_quest.data.level.ToString();
 				m_state.text = m_quest.state.ToString();
-				if(m_quest.state == QuestNode.State.ACTIVE)
+				if(m_quest.state == QuestNode.State.AVAILABLE)
 				{
 					m_name.color = Color.yellow;
 					m_levelLabel.color = Color.white;

@@ -60,8 +60,8 @@ namespace Dungeon
                 ArenaInterface arena = arenas[i];
                 if (arena != null) {
                     if (filter == ArenaFilter.NONE ||
-                        filter == ArenaFilter.DUNGEON && arena.kind == EncounterKind.ATTACK ||
-                        filter == ArenaFilter.ROAD && arena.kind != EncounterKind.ATTACK) {
+                        filter == ArenaFilter.DUNGEON && arena.kind == RegionData.Kind.DUNGEON ||
+                        filter == ArenaFilter.ROAD && arena.kind != RegionData.Kind.DUNGEON) {
                         arenasFilter.Add(arena);
                     }
                 }

@@ -338,9 +338,9 @@ namespace Dungeon
             List<MissionTemplate> defeated = new List<MissionTemplate>(s_prevTemplates);
             while (s_nextTemplates.Count > 0 || defeated.Count > 0) {
                 if (s_nextTemplates.Count < 1) {
-                    foreach (MissionTemplate template in defeated) {
-                        s_prevTemplates.Remove(template);
-                        s_nextTemplates.Add(template);
+                    foreach (MissionTemplate prior in defeated) {
+                        s_prevTemplates.Remove(prior);
+                        s_nextTemplates.Add(prior);
                     }
                     defeated.Clear();
                 }

@@ -58,7 +58,7 @@ namespace Dungeon
             m_linkedItem = item;
 
             m_title    = item.title;
-            m_level    = item.level;
+            m_level    = item.encounter;
             m_arena    = item.arena;
             m_template = item.template;
             m_targetName = new MonsterName(string.Empty, string.Empty);
@@ -72,7 +72,7 @@ namespace Dungeon
             m_linkedItem = item;
 
             m_title    = item.title;
-            m_level    = item.level;
+            m_level    = item.encounter;
             m_arena    = item.arena;
             m_template = item.template;
             m_targetName = item.targetName;

@@ -97,7 +97,7 @@ namespace Dungeon {
       } else {
         m_warningPopup.Open("No New Mission",
                             "No further missions can be found in " + m_region.displayName + " to match your level range.",
-                            null, Color.green, "OK", Close.YES, null, Close.YES);
+                            null, Color.green, "OK", PopupModel.Close.YES, null, PopupModel.Close.YES);
       }
     }
 
