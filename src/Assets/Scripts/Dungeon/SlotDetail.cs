@@ -14,6 +14,7 @@ namespace Dungeon
         }
 
         private StringBuilder m_text = new StringBuilder();
+        private bool m_coolDownShown;
 
         public SlotDetail()
         {
@@ -50,6 +51,7 @@ namespace Dungeon
             if (coolDown > 0f)
             {
                 SetText("Cool Down", coolDown + " turns");
+                m_coolDownShown = true;
             }
             SetText("Target", self ? "Self" : "Enemy");
             SetSection(string.Empty);
@@ -68,7 +70,10 @@ namespace Dungeon
 
         public void SetSection(string title)
         {
-            m_text.Append('\n');
+            if (m_text.Length > 0)
+            {
+                m_text.Append('\n');
+            }
             if (!string.IsNullOrEmpty(title))
             {
                 m_text.Append("<b>").Append(title).Append("</b>\n");
@@ -125,7 +130,7 @@ namespace Dungeon
         {
             SetText("Attack", TraitLabel(assault.attack));
             SetText("Range", assault.ranged ? assault.range.ToString() : "Melee");
-            if (coolDown == CoolDown.SHOW && assault.coolDown > 0f)
+            if (coolDown == CoolDown.SHOW && assault.coolDown > 0f && !m_coolDownShown)
             {
                 SetText("Cool Down", assault.coolDown + " turns");
             }
