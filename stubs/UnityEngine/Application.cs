@@ -158,6 +158,11 @@ namespace UnityEngine
             Values()[key] = value.ToString("R", CultureInfo.InvariantCulture);
         }
 
+        internal static void Forget()
+        {
+            s_values = null;
+        }
+
         public static void Save()
         {
             List<string> lines = new List<string>();

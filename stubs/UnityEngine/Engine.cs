@@ -1,6 +1,7 @@
 // Stand-in for Unity: the player loop. It keeps every live object, sends the life-cycle messages
 // (Awake, OnEnable, Start, Update, OnDisable, OnDestroy), resumes coroutines, loads scenes between
-// frames and counts time. host/ drives it frame by frame; nothing in src/ calls it.
+// frames and counts time. host/ and tests drive it frame by frame; nothing in src/ calls it. Prefabs loaded from
+// data are templates: not live, no messages, untouched by scene loads; Object.Instantiate makes live copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +12,8 @@ namespace UnityEngine
     public static class Engine
     {
         internal const int PERSISTENT_SCENE = -1;
+        internal const int TEMPLATE_SCENE = -2;
+        internal static int s_templates;
 
         private static readonly List<GameObject> s_objects = new List<GameObject>();
         private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
@@ -22,9 +25,8 @@ namespace UnityEngine
         private static string s_pendingScene;
 
         public static float deltaTime = 1f / 30f;
-        public static float time;
-        public static int frameCount;
         public static bool quitRequested;
+        internal static float time;
 
         public static string activeSceneName
         {
@@ -36,20 +38,32 @@ namespace UnityEngine
             get { return s_objects.ToArray(); }
         }
 
-        // Forget every object and all time: a fresh player (tests start each game this way).
+        // A fresh player (tests start each game this way): every object destroyed (OnDisable/OnDestroy sent),
+        // loaded assets, PlayerPrefs read, logged errors and time forgotten.
         public static void Reset()
         {
+            s_building = 0;
+            s_templates = 0;
             foreach (GameObject go in s_objects.ToArray())
-                go.m_destroyed = true;
+                if (ReferenceEquals(go.transform.parent, null))
+                    Destroy(go, true);
             s_objects.Clear();
             s_coroutines.Clear();
             s_pendingDestroy.Clear();
-            s_building = 0;
+            s_sceneId = 0;
             s_sceneName = string.Empty;
             s_pendingScene = null;
             time = 0f;
-            frameCount = 0;
             quitRequested = false;
+            AssetLoader.Clear();
+            PlayerPrefs.Forget();
+            Debug.errors.Clear();
+        }
+
+        // The run ends (Application.Quit): PlayerPrefs are written as Unity writes them on quit.
+        public static void Shutdown()
+        {
+            PlayerPrefs.Save();
         }
 
         // Load a scene now (the boot scene): the current scene's objects go, the named scene's come.
@@ -60,7 +74,7 @@ namespace UnityEngine
                     Destroy(go, true);
             s_sceneId++;
             s_sceneName = sceneName;
-            SceneLoader.Load(sceneName);
+            AssetLoader.LoadScene(sceneName);
         }
 
         internal static void RequestScene(string sceneName)
@@ -71,7 +85,6 @@ namespace UnityEngine
         // One frame: Start for new behaviours, Update for all, coroutines, scene loads, end of frame.
         public static void Frame()
         {
-            frameCount++;
             time += deltaTime;
 
             foreach (MonoBehaviour mb in Behaviours())
@@ -116,7 +129,9 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            go.m_scene = s_sceneId;
+            go.m_scene = s_templates > 0 ? TEMPLATE_SCENE : s_sceneId;
+            if (s_templates > 0)
+                return;
             s_objects.Add(go);
         }
 
@@ -126,17 +141,23 @@ namespace UnityEngine
             s_building++;
         }
 
-        internal static void EndBuild(GameObject root)
+        internal static void EndBuild(List<GameObject> wake)
         {
             s_building--;
-            if (s_building == 0 && root != null && root.activeInHierarchy)
-                Awaken(root);
+            if (s_building == 0)
+                foreach (GameObject go in wake)
+                    Awaken(go);
+        }
+
+        private static bool Live(GameObject go)
+        {
+            return s_building == 0 && go.m_scene != TEMPLATE_SCENE;
         }
 
         internal static void ComponentAdded(Component component)
         {
             MonoBehaviour mb = component as MonoBehaviour;
-            if (mb == null || s_building > 0 || !component.gameObject.activeInHierarchy)
+            if (mb == null || !Live(component.gameObject) || !component.gameObject.activeInHierarchy)
                 return;
             Wake(mb);
         }
@@ -168,7 +189,7 @@ namespace UnityEngine
 
         internal static void ActivationChanged(GameObject go, bool active)
         {
-            if (s_building > 0)
+            if (!Live(go))
                 return;
             if (active)
                 Awaken(go);
@@ -176,8 +197,12 @@ namespace UnityEngine
                 Disable(go);
         }
 
+        // Deactivating an object stops its coroutines; disabling a behaviour does not.
         private static void Disable(GameObject go)
         {
+            foreach (Coroutine coroutine in s_coroutines)
+                if (coroutine.m_owner.m_gameObject == go)
+                    coroutine.m_done = true;
             foreach (Component c in go.m_components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
@@ -195,7 +220,7 @@ namespace UnityEngine
         internal static void EnabledChanged(Behaviour behaviour)
         {
             MonoBehaviour mb = behaviour as MonoBehaviour;
-            if (mb == null || s_building > 0 || !mb.gameObject.activeInHierarchy)
+            if (mb == null || !Live(mb.gameObject) || !mb.gameObject.activeInHierarchy)
                 return;
             if (mb.m_enabled)
                 Wake(mb);
@@ -211,14 +236,14 @@ namespace UnityEngine
             GameObject go = target as GameObject;
             if (go == null && target is Component)
                 go = ((Component)target).gameObject;
-            if (go == null)
+            if (go == null || go.m_scene == TEMPLATE_SCENE)
                 return;
             while (!ReferenceEquals(go.transform.parent, null))
                 go = go.transform.parent.gameObject;
             SetScene(go, PERSISTENT_SCENE);
         }
 
-        private static void SetScene(GameObject go, int scene)
+        internal static void SetScene(GameObject go, int scene)
         {
             go.m_scene = scene;
             foreach (Transform child in go.transform.m_children)

@@ -47,7 +47,7 @@ namespace UnityEngine
             if (!ReferenceEquals(parent, null))
             {
                 parent.m_children.Add(this);
-                m_gameObject.m_scene = parent.m_gameObject.m_scene;
+                Engine.SetScene(m_gameObject, parent.m_gameObject.m_scene);
             }
             if (worldPositionStays)
             {
@@ -186,13 +186,17 @@ namespace UnityEngine
         }
 
         // The rectangle in local space: anchors that meet give sizeDelta; stretched anchors add the parent's size.
+        // A root canvas covers the screen (scaled by its scaleFactor).
         public Rect rect
         {
             get
             {
                 Vector2 size = sizeDelta;
                 RectTransform parentRect = parent as RectTransform;
-                if (parentRect != null)
+                Canvas canvas = parentRect == null ? GetComponent<Canvas>() : null;
+                if (canvas != null)
+                    size = new Vector2(Screen.width, Screen.height) / canvas.scaleFactor;
+                else if (parentRect != null)
                 {
                     Rect p = parentRect.rect;
                     size = new Vector2(size.x + p.width * (anchorMax.x - anchorMin.x), size.y + p.height * (anchorMax.y - anchorMin.y));

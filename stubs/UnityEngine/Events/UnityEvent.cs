@@ -38,13 +38,13 @@ namespace UnityEngine.Events
                     if (m.Name != call.method)
                         continue;
                     ParameterInfo[] ps = m.GetParameters();
-                    if (call.argument != null && ps.Length == 1)
+                    if (!string.IsNullOrEmpty(call.argument) && ps.Length == 1)
                     {
                         target = m;
                         pass = new object[] { Serializer.ParseValue(call.argument, ps[0].ParameterType) };
                         break;
                     }
-                    if (call.argument == null && ps.Length == args.Length)
+                    if (string.IsNullOrEmpty(call.argument) && ps.Length == args.Length)
                     {
                         target = m;
                         pass = args;
