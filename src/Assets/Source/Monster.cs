@@ -364,7 +364,7 @@ namespace Dungeon
                     AssaultRollData attackData;
                     AssaultDamageData damageData;
                     Melee.Available available = melee.AttackAvailable(this, myAttributes, m_actionTarget, targetAttributes, out attackData, out damageData);
-                    if (available == Melee.Available.AVAILABLE)
+                    if (available == Melee.Available.READY)
                     {
                         meleesInRange.Add(melee);
                         int damage = attackData.EstimateDamage(damageData);

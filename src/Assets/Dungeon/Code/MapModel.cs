@@ -300,7 +300,7 @@ namespace Dungeon
                 Piece piece = Piece.pieces[i];
                 ushort colliders = ccell.GetCollider(piece.mapPosition);
                 bool visible = ((colliders & CELL_NOTICE) != 0);
-                piece.SetMapVisibility(visible ? BoolVisible.VISIBLE : BoolVisible.INVISIBLE);
+                piece.SetMapVisibility(visible ? BoolVisible.SHOW : BoolVisible.HIDE);
                 if (visible && piece.initialized && piece.targetable)
                 {
                     // make sure to remove from target list if on it

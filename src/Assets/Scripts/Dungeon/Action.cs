@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using QuareVia;
-using FunSpawn;
-using FunText;
 
 namespace Dungeon {
 public interface ActionInterface {

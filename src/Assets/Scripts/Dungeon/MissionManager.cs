@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using QuareVia;
-using FunSpawn;
 using FunTileCore;
-using FunXml;
 
 namespace Dungeon {
 public interface MissionTemplate {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using QuareVia;
-using FunXml;
 
 namespace Dungeon {
 public interface MonsterTemplate {

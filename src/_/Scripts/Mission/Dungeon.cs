@@ -1,8 +1,6 @@
 using QuareVia;
-using FunDirector;
 using FunSound;
 using FunTileCore;
-using FunUI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using FunSav;
 using FunTileCore;
 using System.Collections.Generic;
 using UnityEngine;

@@ -123,7 +123,7 @@ namespace Dungeon {
 		
 		public override void SetMapVisibility(BoolVisible visible) {
 			base.SetMapVisibility(visible);
-			if (visible == BoolVisible.FALSE && m_attackTarget != null)
+			if (visible == BoolVisible.HIDE && m_attackTarget != null)
 				m_animationModel.EndAttack();
 		}
 		
