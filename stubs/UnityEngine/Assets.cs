@@ -150,6 +150,11 @@ namespace UnityEngine
     {
         public string[] shaderKeywords = new string[0];
 
+        // Shader properties draw nothing here: there is no renderer.
+        public void SetFloat(string name, float value)
+        {
+        }
+
         public Material()
         {
         }
@@ -158,11 +163,6 @@ namespace UnityEngine
         {
             name = source.name;
             shaderKeywords = (string[])source.shaderKeywords.Clone();
-        }
-
-        // Shader properties draw nothing here: there is no renderer.
-        public void SetFloat(string name, float value)
-        {
         }
     }
 
