@@ -12,49 +12,26 @@ namespace Dungeon
         public const float MELEE_RANGE = 1.5f;
 
         [Header("Assault")]
-        [SerializeField]
-        private TraitInfo.Kind m_attack;
-        [SerializeField]
-        private float m_range = MELEE_RANGE;
-        [SerializeField]
-        private float m_coolDown;
-        [SerializeField]
-        private AssaultDamage m_damage;
+        [SerializeField] private TraitInfo.Kind m_attack;
+        [SerializeField] private float m_range = MELEE_RANGE;
+        [SerializeField] private float m_coolDown;
+        [SerializeField] private AssaultDamage m_damage;
 
         [Header("Effects")]
-        [SerializeField]
-        private EffectAnim m_shootEffect;
-        [SerializeField]
-        private EffectAnim m_hitEffect;
-        [SerializeField]
-        private AudioClip m_hitAudio;
-        [SerializeField]
-        private AudioClip m_missAudio;
+        [SerializeField] private EffectAnim m_shootEffect;
+        [SerializeField] private EffectAnim m_hitEffect;
+        [SerializeField] private AudioClip m_hitAudio;
+        [SerializeField] private AudioClip m_missAudio;
 
-        public TraitInfo.Kind attack
-        {
-            get { return m_attack; }
-        }
+        public TraitInfo.Kind attack { get { return m_attack; } }
 
-        public bool ranged
-        {
-            get { return m_range > MELEE_RANGE; }
-        }
+        public bool ranged { get { return m_range > MELEE_RANGE; } }
 
-        public float range
-        {
-            get { return m_range; }
-        }
+        public float range { get { return m_range; } }
 
-        public float coolDown
-        {
-            get { return m_coolDown; }
-        }
+        public float coolDown { get { return m_coolDown; } }
 
-        public AssaultDamage damage
-        {
-            get { return m_damage; }
-        }
+        public AssaultDamage damage { get { return m_damage; } }
 
         public bool AssaultInRange(Piece target, float distance)
         {
@@ -121,24 +98,14 @@ namespace Dungeon
     [System.Serializable]
     public class AssaultDamage
     {
-        [SerializeField]
-        private AspectInfo m_aspect;
-        [SerializeField]
-        private int m_damageMin;
-        [SerializeField]
-        private int m_damageMax;
-        [SerializeField]
-        private TraitInfo.Kind m_damageTrait;
+        [SerializeField] private AspectInfo m_aspect;
+        [SerializeField] private int m_damageMin;
+        [SerializeField] private int m_damageMax;
+        [SerializeField] private TraitInfo.Kind m_damageTrait;
 
-        public AspectInfo aspect
-        {
-            get { return m_aspect; }
-        }
+        public AspectInfo aspect { get { return m_aspect; } }
 
-        public float rawDamage
-        {
-            get { return (m_damageMin + m_damageMax) / 2f; }
-        }
+        public float rawDamage { get { return (m_damageMin + m_damageMax) / 2f; } }
 
         public AssaultDamageData CalculateDamage(Attributes attacker, BoostData boost, AssaultSkill skill, Attributes defender)
         {
