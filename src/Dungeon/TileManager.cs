@@ -17,7 +17,7 @@ namespace Dungeon
 
         /// <summary>
         /// Build the layer of a level: cells and colliders now, sprites and roles on TileLayer.Initialize.
-        /// border: cells cached round each camera's view. lineCount: no use found in the callers (see report).
+        /// border: cells cached round each camera's view. lineCount: nothing reads it (0 for a dungeon, MapLayer.BLOB for a road).
         /// </summary>
         public void InitializeLevel(TileStack stack, float scale, Camera[] cameras, int border, int lineCount)
         {

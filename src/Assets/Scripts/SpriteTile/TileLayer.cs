@@ -186,7 +186,7 @@ namespace SpriteTile
 			{
 				cells[depth] = inside ? m_maps[depth].GetCell(pos.x, pos.y) : new TileMap.Cell(TileData.TILE_EMPTY, 0f);
 			}
-			if(!inside && cells.Length > 0 && pos.x >= -m_border && pos.y >= -m_border &&
+			if(!inside && pos.x >= -m_border && pos.y >= -m_border &&
 				pos.x < m_mapSize.x + m_border && pos.y < m_mapSize.y + m_border)
 			{
 				cells[cells.Length - 1] = new TileMap.Cell(m_borderTile, m_borderRotation); // border overlays the top depth
