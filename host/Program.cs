@@ -130,7 +130,7 @@ public static class Program
                     foreach (MethodInfo m in Handlers(mb))
                         if (m.Name == name && (m.GetParameters().Length == 1) == (argument != null))
                             found.Add(new KeyValuePair<MonoBehaviour, MethodInfo>(mb, m));
-            if (found.Count >= pick)
+            if (found.Count >= pick && !InterfaceStack.inTransition)
             {
                 KeyValuePair<MonoBehaviour, MethodInfo> target = found[pick - 1];
                 object[] pass = argument == null ? new object[0] : new object[] { Parse(argument, target.Value.GetParameters()[0].ParameterType) };

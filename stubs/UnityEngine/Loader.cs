@@ -397,7 +397,7 @@ namespace UnityEngine
             }
         }
 
-        // "$type": the short name when unique across the game and the engine, else the full name.
+        // "$type": the short name when unique across the game, the plug-in and the engine, else the full name.
         private static Type FindType(string name, string path)
         {
             if (s_fullNames == null)
@@ -405,12 +405,15 @@ namespace UnityEngine
                 s_fullNames = new Dictionary<string, Type>();
                 s_shortNames = new Dictionary<string, Type>();
                 List<Assembly> assemblies = new List<Assembly> { typeof(Object).Assembly };
-                try
+                foreach (string assemblyName in new[] { "Assembly-CSharp", "UltimateMobile" })
                 {
-                    assemblies.Add(Assembly.Load(new AssemblyName("Assembly-CSharp")));
-                }
-                catch (IOException)
-                {
+                    try
+                    {
+                        assemblies.Add(Assembly.Load(new AssemblyName(assemblyName)));
+                    }
+                    catch (IOException)
+                    {
+                    }
                 }
                 foreach (Assembly assembly in assemblies)
                 {
