@@ -137,7 +137,7 @@ namespace Dungeon {
 			searched.Add(this);
 			m_state = State.REBUILD;
 			var newState = State.AVAILABLE;
-			if (validate == QuareVia.BoolValidate.YES) {														// CompleteQuest adds this test on first test
+			if (validate == QuareVia.BoolValidate.NO) {														// CompleteQuest adds this test on first test
 				if (Master.instance.IsQuestCompleted(m_quest)) {
 					newState = State.COMPLETE;
 				}
