@@ -150,6 +150,11 @@ namespace UnityEngine
     {
         public string[] shaderKeywords = new string[0];
 
+        // Shader properties draw nothing here: there is no renderer.
+        public void SetFloat(string name, float value)
+        {
+        }
+
         public Material()
         {
         }
