@@ -199,6 +199,7 @@ namespace Dungeon
 		public void CompleteUsedAction()
 		{
 			m_used = true;
+			GameScene.instance.UpdateSight();
 		}
 
 		private bool InMenuRange(Int2 userPos)

@@ -432,6 +432,7 @@ namespace Dungeon
 
             if(m_level > prevLevel)
             {
+                SetupOverallHealth();
                 UpdateHitPoints(hitPointsMax - hitPoints);
 
                 m_inventory.AddLevelEquipment(levelEquipment);
