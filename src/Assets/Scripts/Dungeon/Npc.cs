@@ -129,7 +129,8 @@ namespace Dungeon
 
 		public override bool EnableTarget(Int2 fromPosition)
 		{
-			if(m_used || !InMenuRange(fromPosition))
+			// talks once no monster is left (MissionRescueTracker: a rescue before every captor is destroyed is an error)
+			if(m_used || !InMenuRange(fromPosition) || Monster.monsters.Count > 0)
 			{
 				DisableTarget();
 				return false;
