@@ -1,6 +1,7 @@
 // The start: does the Unity player's part. It loads the boot scene, runs frames at a fixed step until
 // Application.Quit, and reads typed lines in place of taps:
-//   Handler [argument]        call a public handler of an active behaviour on screen (Object.Handler, Handler@2 pick one)
+//   Handler [argument]        call a public handler of an active behaviour on screen (Object.Handler, Handler@2 pick one);
+//                             a slider model's handler first moves its slider to the value, as a drag would
 //   joystick DIR [seconds]    hold the joystick toward U, UR, R, DR, D, DL, L or UL (default 0.5 s)
 //   press BUTTON [seconds]    hold an action button, named by its object (default 0.1 s)
 //   wait SECONDS              let the game run
@@ -134,6 +135,12 @@ public static class Program
             {
                 KeyValuePair<MonoBehaviour, MethodInfo> target = found[pick - 1];
                 object[] pass = argument == null ? new object[0] : new object[] { Parse(argument, target.Value.GetParameters()[0].ParameterType) };
+                Slider slider = target.Key is SliderModel && argument != null ? target.Key.GetComponentInChildren<Slider>(true) : null;
+                if (slider != null)
+                {
+                    slider.value = (float)pass[0]; // the drag moves the slider, which hands on its value
+                    pass[0] = slider.value;
+                }
                 try
                 {
                     target.Value.Invoke(target.Key, pass);
