@@ -124,6 +124,11 @@ namespace Dungeon
             }
 
             CheckStoreWarnings();
+
+            if (Master.instance.shouldShowNativeRating)
+            {
+                Master.instance.ShowNativeRating();
+            }
         }
 
         public static void InitializeRegion(RegionData region, string junction)
