@@ -76,6 +76,16 @@ namespace Dungeon
 			InterfaceStack.PushScene(m_plunderScene);
 		}
 		
+		public void ButtonLeaderboards()
+		{
+			Master.instance.ShowLeaderboards();
+		}
+		
+		public void ButtonAchievements()
+		{
+			Master.instance.ShowAchievements();
+		}
+		
 		private void RefreshSlots()
 		{
 			for (int i = 0; i < m_slotTexts.Length && i < Master.SAVE_SLOT_COUNT; i++)
