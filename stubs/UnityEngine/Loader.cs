@@ -76,8 +76,9 @@ namespace UnityEngine
             Fill(target, null, null, new List<Type>(), null);
         }
 
-        // Fills the fields not in 'set'. With a data file: art gets a blank placeholder, and in a scene or prefab an
-        // unset GameObject or Component reference gets a blank object (a type already being filled up the chain stays null).
+        // Fills the fields not in 'set'. With a data file: art gets a blank placeholder (an unset sound stays silent: null),
+        // and in a scene or prefab an unset GameObject or Component reference gets a blank object (a type already being
+        // filled up the chain stays null).
         internal static void Fill(object target, DataFile file, GameObject owner, List<Type> chain, HashSet<string> set)
         {
             foreach (FieldInfo f in Fields(target.GetType()))
@@ -111,7 +112,7 @@ namespace UnityEngine
                 if (file == null)
                     return null;
                 if (IsArt(t))
-                    return NewArt(t, name);
+                    return t == typeof(AudioClip) ? null : NewArt(t, name);
                 return file.m_blanks && owner != null ? AssetLoader.Blank(t, name, file, owner, chain) : null;
             }
             if (!IsNested(t) || chain.Contains(t))
