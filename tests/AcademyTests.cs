@@ -74,10 +74,12 @@ public class AcademyTests
     }
 
     [Fact]
-    public void ServicesButtonsReachMasterAndTheRatingPromptWaitsItsTurn()
+    public void ServicesFailToConnectTheirButtonsReachMasterAndTheRatingPromptWaitsItsTurn()
     {
         Play play = new Play();
-        string first = play.Run(Lines("ButtonExit", "ButtonLeaderboards", "ButtonAchievements"));
+        string first = play.Run("ButtonSkip", "OnSlotButton 0", "OnNameUpdate Mira", "ButtonCreate", "ButtonOptionOne", "look",
+            "ButtonOptionOne", "ButtonExit", "ButtonLeaderboards", "ButtonAchievements");
+        Assert.Contains("m_headingText: Connect failed!", first);
         Assert.Contains("Trying to show leaderboards while disconnected", first);
         Assert.Contains("Trying to show achievements while disconnected", first);
         Assert.DoesNotContain("[RateUs]", first);
