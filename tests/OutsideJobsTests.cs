@@ -24,12 +24,13 @@ public class OutsideJobsTests
     public void MapShowsTheHeroWalksToADungeonAndTravelsAndWarnsOfFewPotions()
     {
         Play play = new Play { debugBuild = true };
-        string[] first = play.Run(Lines(NewHero, "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true", "ButtonExit",
-            "look", "ButtonShowLegend", "look", "ButtonCloseLegend", "DungeonView.OnButton@2", "wait 2", "look")).Split("> look");
+        // graduated (so the Crypt and the gate are open), encounters off (so the walk ends where it was sent)
+        string[] first = play.Run(Lines(NewHero, "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true", "ButtonGraduate",
+            "ButtonExit", "Graduation.ButtonOptionOne", "look", "ButtonShowLegend", "look", "ButtonCloseLegend", "DungeonView.OnButton@2", "wait 2", "look")).Split("> look");
         Play.NoError(first[3]);
         Assert.Contains("m_playerDetails: Lvl:0 Human Fighter", first[1]);
         Assert.Contains("m_regionName: Academy", first[1]);
-        Assert.Contains("m_starCount: 0/135", first[1]);
+        Assert.Contains("m_starCount: 2/135", first[1]);
         Assert.DoesNotContain("Gate: travel to another region", first[1]);
         Assert.Contains("Map/Legend: Dungeon: stars earned", first[2]);
         Assert.Contains("scene Game", first[3]); // from the Cellar through the Lane to the Crypt
@@ -67,8 +68,9 @@ public class OutsideJobsTests
     [Fact]
     public void MissionsTabTakesFourAtMostDropsOneAndSaysWhenNoneIsLeft()
     {
-        Play play = new Play();
-        string[] looks = play.Run(Lines(NewHero, "Missions.OnTabButton", "look", "OnNewButton", "OnNewButton", "OnNewButton", "OnNewButton", "look",
+        Play play = new Play { debugBuild = true };
+        string[] looks = play.Run(Lines(NewHero, "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true", "ButtonGraduate",
+            "ButtonExit", "Graduation.ButtonOptionOne", "Missions.OnTabButton", "look", "OnNewButton", "OnNewButton", "OnNewButton", "OnNewButton", "look",
             "MissionItem(Clone).OnItemButton@2", "OnDropButton", "look",
             "Map.OnTabButton", "NavigateView.OnButton", "wait 2", "Missions.OnTabButton", "OnNewButton", "OnNewButton", "OnNewButton", "look")).Split("> look");
         Assert.DoesNotContain("[Exception]", looks[4]);
