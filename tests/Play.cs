@@ -9,15 +9,21 @@ public sealed class Play
     public readonly string folder = Path.Combine(Path.GetTempPath(), "academy-" + Guid.NewGuid().ToString("N"));
     public bool debugBuild;
 
-    // Runs the host on these lines; returns what it printed (look, and the log on standard error).
-    public string Run(params string[] lines)
+    // Starts the host, its input and outputs redirected.
+    public Process Start()
     {
         ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"));
         start.RedirectStandardInput = start.RedirectStandardOutput = start.RedirectStandardError = true;
         start.Environment["UNITY_PERSISTENT_DATA_PATH"] = folder;
         start.Environment["UNITY_DATA_PATH"] = Path.Combine(AppContext.BaseDirectory, "Data");
         start.Environment["UNITY_DEBUG_BUILD"] = debugBuild ? "1" : "0";
-        using (Process host = Process.Start(start))
+        return Process.Start(start);
+    }
+
+    // Runs the host on these lines; returns what it printed (look, and the log on standard error).
+    public string Run(params string[] lines)
+    {
+        using (Process host = Start())
         {
             var error = host.StandardError.ReadToEndAsync();
             foreach (string line in lines)
