@@ -112,6 +112,148 @@ public class DungeonJobsTests
             Play.NoError(run.End());
         }
     }
+
+    [Fact]
+    public void QuickButtonsUseAnAssaultAnAspectABoostAndAScrollAndAutoUseFollowsItsCheck()
+    {
+        using (Session run = new Session(true))
+        {
+            // a wizard of level 4 (30000 experience): Flame, Ward and Frost Staff are known
+            run.Do(Hero(2, "Settings.OnTabButton", "Debug.OnTabButton"));
+            run.Do(Enumerable.Repeat("ButtonExperiencePlus", 30).ToArray());
+            run.Do("ButtonExit", "DungeonView.OnButton", "ButtonShowSummary", "Ready.OnTabButton",
+                "Slot3.OnButton", "OnButton@3", "ButtonChoiceAccepted", "Slot4.OnButton", "OnButton@4", "ButtonChoiceAccepted",
+                "Check1.OnValueChanged true", "m_headingModel.ButtonExit");
+            string ward = run.Do("look", "press Ready3", "look").Split("> press")[1];
+            Assert.Contains("Ready3/m_text: t30", ward);
+            Assert.Contains("Ready4/m_text: t20", ward);
+            Assert.Contains("Hud/Ongoing1/m_text: <color=", ward); // the ward's traits on the hero
+            run.Explore(look => look.Contains("m_targetName"));
+            string look = "";
+            for (int i = 0; i < 20 && !look.Contains("Ready2/m_text: #2"); i++)
+                look = run.Do("press Ready2 0.3", "press Action 1", "look");
+            Assert.Contains("Ready2/m_text: #2", look); // the vocation's fire scroll, three uses
+            for (int i = 0; i < 10; i++)
+                run.Do("press Ready4 0.3", "press Action 1"); // a monster comes within the staff's reach
+            string log = run.End();
+            Play.NoError(log);
+            Assert.Contains("Player ongoing animation empty: Shield", log); // the ward's aspect
+            Assert.Contains("Player assault animation empty: FrostStaff", log);
+            Assert.Contains("Player assault animation empty: FireScroll", log);
+            Assert.Contains("Player assault animation empty: Flame", log); // used by the action button, its check set
+        }
+    }
+
+    [Fact]
+    public void LowHealthDrinksAPotionAndEntryTopsThemUp()
+    {
+        using (Session run = new Session())
+        {
+            run.Do(Fighter);
+            Assert.Contains("type=\"Potion\" variant=\"Potion\" degrade=\"0\" uses=\"0\"", run.play.File("save_0.txt"));
+            Assert.Contains("m_potionText: 5", run.Do("DungeonView.OnButton", "look")); // the academy's minimum
+            // seen by the next block's monsters, then back to the start block's gap, waiting there against the map's edge
+            string look = run.Do("joystick U 2", "joystick D 3", "look");
+            for (int i = 0; i < 150 && look.Contains("m_potionText: 5"); i++)
+                look = run.Do("joystick D 1", "look");
+            Assert.Contains("m_potionText: 4", look);
+            Assert.InRange(Number(look, "m_heartText: "), 31, 121); // drunk before a quarter was left
+            Play.NoError(run.End());
+        }
+    }
+
+    [Fact]
+    public void AKillPastTheNextLevelRaisesItShowsItAndGrantsItsHitPoints()
+    {
+        Play play = new Play();
+        play.Run(Fighter);
+        string save = System.IO.Path.Combine(play.folder, "save_0.txt");
+        System.IO.File.WriteAllText(save, System.IO.File.ReadAllText(save).Replace("experience=\"0\"", "experience=\"1990\""));
+        using (Session run = new Session(play))
+        {
+            Assert.Contains("m_heartText: 121/121", run.Do("ButtonSkip", "OnSlotButton 0", "ButtonOptionTwo", "DungeonView.OnButton", "look"));
+            string look = run.Explore(seen => seen.Contains("Game/LevelUp/m_headingModel ["));
+            Assert.Contains("m_headingText: Level 1", look);
+            Assert.Contains("m_experienceText: Level 1", look);
+            Assert.Contains("m_heartText: 131/131", look); // healed to the new maximum
+            Assert.Contains("LevelUp/m_details: <b>Increases</b> / Health: +10 / Combat: +1", look);
+            Play.NoError(run.End());
+        }
+    }
+
+    // Seen by the next block's monsters, the hero goes back to the start block's gap and waits there, against the map's edge.
+    private static string Wait(Session run, string until)
+    {
+        string look = run.Do("joystick U 2", "joystick D 3", "look");
+        for (int i = 0; i < 200 && !look.Contains(until); i++)
+            look = run.Do("joystick D 1", "look");
+        return look;
+    }
+
+    [Fact]
+    public void AbandonLeavesUnsavedUnlessTheDifficultyForbidsItAndDefeatSavesOrGoesToTheStore()
+    {
+        using (Session run = new Session(true))
+        {
+            run.Do(Lines(Fighter.Take(2).Concat(new[] { "OnSliderChange 2" }).Concat(Fighter.Skip(2)).ToArray(), Graduate)); // no potions
+            Assert.Contains("DIFFICULTY=\"2\"", run.play.File("save_0.txt"));
+            string refused = run.Do("DungeonView.OnButton", "GameScene.ButtonExit", "look", "Exit.ButtonOptionTwo", "look");
+            Assert.Contains("m_headingText: Abandon Disabled!", refused);
+            Assert.Contains("Do you wish to save your progress?", refused);
+            Assert.DoesNotContain("Abandon Disabled!", refused.Split("> Exit.ButtonOptionTwo")[1]); // cancelled: play on
+
+            Assert.Contains("m_headingText: Defeated!", Wait(run, "Defeated!"));
+            string store = run.Do("Defeat.ButtonOptionTwo", "look", "Ok.ButtonOptionOne", "look", "Defeat.ButtonOptionOne", "look");
+            Assert.Contains("You may not teleport and abandon progress at higher difficulty settings.", store);
+            Assert.Contains("m_headingText: Defeated!", store.Split("> Ok.ButtonOptionOne")[1]);
+            Assert.Contains("scene Result", store.Split("> Defeat.ButtonOptionOne")[1]); // saved
+            Play.NoError(run.End());
+        }
+        using (Session run = new Session(true))
+        {
+            run.Do(Lines(Fighter, Graduate));
+            run.Do("DungeonView.OnButton");
+            string save = run.play.File("save_0.txt");
+            string abandoned = run.Do("joystick U 1", "GameScene.ButtonExit", "look", "Ok.ButtonOptionOne", "look");
+            Assert.Contains("m_headingText: Abandon Progress!", abandoned);
+            Assert.Contains("scene Map", abandoned.Split("> Ok.ButtonOptionOne")[1]);
+            Assert.Equal(save, run.play.File("save_0.txt")); // nothing saved
+
+            run.Do("DungeonView.OnButton");
+            Assert.Contains("m_headingText: Defeated!", Wait(run, "Defeated!"));
+            string store = run.Do("Defeat.ButtonOptionTwo", "look", "Ok.ButtonOptionOne", "look");
+            Assert.Contains("m_headingText: Teleport To Store", store);
+            Assert.Contains("scene Store", store.Split("> Ok.ButtonOptionOne")[1]);
+            Play.NoError(run.End());
+        }
+    }
+
+    [Fact]
+    public void PopupsSetZoomVolumesAndMenuSideShowTheMapEquipThroughTheSummaryListTheReadySlotsAndPageTips()
+    {
+        Play play = new Play();
+        string[] looks = play.Run(Lines(Fighter, "Store.OnTabButton", "SlotList(Clone).OnListButton@4", "SlotItem(Clone).OnActionButton@2",
+            "ButtonOptionOne", "ButtonExit", "DungeonView.OnButton", // a hood bought besides the cap
+            "ButtonShowSettings", "look", "ButtonZoom 8", "ButtonSound 0.5", "ButtonAmbient 0.25", "ButtonCombat 0.2", "ButtonMenuSwap", "m_headingModel.ButtonExit",
+            "ButtonShowMiniMap", "look", "m_headingModel.ButtonExit",
+            "ButtonShowSummary", "m_helmet.OnButton", "look", "Slot(Clone).OnButton@2", "ButtonChoiceAccepted", "m_helmet.OnButton", "look",
+            "m_headingModel.ButtonExit", "Ready.OnTabButton", "look", "m_headingModel.ButtonExit",
+            "ButtonShowHelp", "look", "ButtonNextTip", "look", "m_headingModel.ButtonExit", "look")).Split("> look");
+        Play.NoError(looks[8]);
+        Assert.Contains("m_headingText: Settings", looks[1]);
+        Assert.Contains("m_headingText: Areas Visited", looks[2]);
+        Assert.Contains("m_detailText: <b>Leather Cap</b>", looks[3]);
+        Assert.Contains("m_detailText: <b>Hood</b>", looks[4]); // worn now
+        Assert.Contains("ReadyPanel/Slot1/m_rate: t8", looks[5]);
+        string tip = Regex.Match(looks[6], "m_tipText: (.*)").Groups[1].Value;
+        Assert.Contains("m_headingText: Hints & Tips", looks[6]);
+        Assert.Contains("m_tipText: ", looks[7]);
+        Assert.DoesNotContain(tip, looks[7]);
+        Assert.DoesNotContain("m_headingText", looks[8]); // all closed
+        string prefs = play.File("PlayerPrefs.txt");
+        foreach (string pref in new[] { "Zoom=8", "VolumeSound=0.5", "VolumeAmbient=0.25", "VolumeCombat=0.2", "MenuSwap=1" })
+            Assert.Contains(pref, prefs);
+    }
 }
 
 // The host run line by line, so that a run can follow the dungeon's draw: each line's output is read before the next is
@@ -122,9 +264,13 @@ sealed class Session : IDisposable
     private readonly StringBuilder m_log = new StringBuilder();
     public readonly Play play;
 
-    public Session(bool debugBuild = false)
+    public Session(bool debugBuild = false) : this(new Play { debugBuild = debugBuild })
     {
-        play = new Play { debugBuild = debugBuild };
+    }
+
+    public Session(Play play)
+    {
+        this.play = play;
         m_host = play.Start();
         m_host.ErrorDataReceived += (sender, line) => { lock (m_log) m_log.AppendLine(line.Data); };
         m_host.BeginErrorReadLine();
