@@ -254,6 +254,73 @@ public class DungeonJobsTests
         foreach (string pref in new[] { "Zoom=8", "VolumeSound=0.5", "VolumeAmbient=0.25", "VolumeCombat=0.2", "MenuSwap=1" })
             Assert.Contains(pref, prefs);
     }
+
+    [Fact]
+    public void ChestsAndDoorsOpenAndDropsArePickedUp()
+    {
+        using (Session run = new Session())
+        {
+            run.Do(Lines(Fighter, "DungeonView.OnButton"));
+            // the start block's chest, beside its top left corner; its loot is drawn at random: enter again while it is empty
+            string look = "";
+            for (int i = 0; i < 10 && !look.Contains("m_targetName: Chest"); i++)
+                look = run.Do(Lines(i > 0 ? Lines(Abandon, "DungeonView.OnButton") : new string[0], "joystick L 3", "joystick U 3", "look"));
+            Assert.Contains("m_targetName: Chest", look);
+            Assert.Matches("m_plunderName: .", run.Do("press Action 0.5", "look")); // the chest's drop
+            run.Do("joystick R 0.6"); // picking it up, back to the middle of the block
+            string result = run.Explore(seen => false);
+            Assert.InRange(Number(result, "m_treasureCount: "), 1, 5);
+            Assert.Contains("m_targetName: Door", run.printed); // opened on the way: the exit lies beyond
+            run.Do("ButtonDone");
+            Assert.InRange(Number(run.play.File("save_0.txt"), "variant=\"Purse\" degrade=\"0\" uses=\"0\" gold=\""), 101, 10000); // gold picked up
+            Play.NoError(run.End());
+        }
+    }
+
+    [Fact]
+    public void BossAndPersonQuestsAndEachKindOfMissionAreFinishedRewardedAndSaved()
+    {
+        Play play = new Play { debugBuild = true };
+        play.Run(Lines(Fighter, "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true", "ButtonExit"));
+        // a hero of level 2 with a star in the Cellar, and a mission in each of the academy's four arenas
+        string save = System.IO.Path.Combine(play.folder, "save_0.txt");
+        string mission = "<mission title=\"{0}\" level=\"0\" arena=\"{1}\" template=\"{0}\" targetFirst=\"Finn\" targetLast=\"Smith\" trophies=\"0\" needed=\"3\" />";
+        System.IO.File.WriteAllText(save, System.IO.File.ReadAllText(save).Replace("experience=\"0\"", "experience=\"7000\"")
+            .Replace("<stars />", "<stars><region location=\"Cellar\" /></stars>")
+            .Replace("<missions />", "<missions>" + string.Format(mission, "Brigand", "DungeonData:Cellar") + string.Format(mission, "Rescue", "RoadData:Lane")
+                + string.Format(mission, "RatHunt", "RoadData:Brook") + string.Format(mission, "Errand", "DungeonData:Crypt") + "</missions>"));
+        using (Session run = new Session(play))
+        {
+            run.Do("ButtonSkip", "OnSlotButton 0", "ButtonOptionTwo", "DungeonView.OnButton");
+            Assert.Contains("scene Result", run.Explore(look => false)); // the quest's Old Grey and the mission's brigand at the top
+            Assert.Contains("<quest title=\"GreyMenace\" />", play.File("save_0.txt"));
+            Assert.DoesNotContain("Brigand", play.File("save_0.txt"));
+
+            // the roads: their monsters come from afar and are fought at the bottom, then the captive is looked for
+            string[] road = { "U 14", "D 16", "U 3", "L 2", "R 4", "L 2" };
+            run.Do("ButtonDone", "RoadView.OnButton", "wait 2");
+            run.Walk(road.Concat(road).ToArray());
+            Assert.Contains("scene Map", run.Explore(look => false));
+            Assert.DoesNotContain("Rescue", play.File("save_0.txt"));
+            run.Do("RoadView.OnButton@2", "wait 2");
+            run.Walk(road);
+            Assert.Contains("scene Map", run.Explore(look => false));
+            Assert.DoesNotContain("RatHunt", play.File("save_0.txt"));
+
+            // the Crypt, twice through the bottom rows of its blocks, where the people to find stand
+            string[] tour = { "U 10", "L 3", "R 6", "L 3", "U 11", "L 3", "R 6", "L 3", "U 12", "L 3", "R 6", "L 3" };
+            run.Do("DungeonView.OnButton@2", "wait 2");
+            run.Walk(tour.Concat(new[] { "D 45", "U 2" }).Concat(tour).ToArray());
+            Assert.Contains("scene Result", run.Explore(look => false));
+            Assert.Contains("<quest title=\"LostScholar\" />", play.File("save_0.txt"));
+            Assert.Contains("<missions />", play.File("save_0.txt"));
+            foreach (string done in new[] { "Old Grey is dead and the cellar is quiet.", "will trouble <color=aqua>Academy</color> no more.",
+                "is safe, and <color=aqua>Academy's</color> folk are grateful.", "of <color=aqua>Academy</color> are fewer now.",
+                "Master Orrin is found, and gives you a gem from Strats.", "thanks you and gives you" })
+                Assert.Contains(done, run.printed); // each reward's popup
+            Play.NoError(run.End());
+        }
+    }
 }
 
 // The host run line by line, so that a run can follow the dungeon's draw: each line's output is read before the next is
@@ -276,6 +343,10 @@ sealed class Session : IDisposable
         m_host.BeginErrorReadLine();
     }
 
+    // All that the host printed so far.
+    public string printed { get { return m_printed.ToString(); } }
+    private readonly StringBuilder m_printed = new StringBuilder();
+
     public string Do(params string[] lines)
     {
         StringBuilder output = new StringBuilder();
@@ -286,7 +357,49 @@ sealed class Session : IDisposable
             for (string read; (read = m_host.StandardOutput.ReadLine()) != null && read != "> wait 0"; )
                 output.AppendLine(read);
         }
+        m_printed.Append(output);
         return output.ToString();
+    }
+
+    // Closes the popup on screen, if one is (a reward, a level up, a broken item); says whether one was.
+    private bool Close(string look)
+    {
+        if (look.Contains("[RewardPopupModel]"))
+            Do("Reward.ButtonContinue");
+        else if (look.Contains("Game/LevelUp/m_headingModel ["))
+            Do("m_headingModel.ButtonExit");
+        else if (look.Contains("Game/Ok [PopupOneModel]"))
+            Do("Ok.ButtonOptionOne");
+        else
+            return false;
+        return true;
+    }
+
+    // Steps one cell at a time along the route ("U 10": ten steps up), acting before each step.
+    public void Walk(params string[] route)
+    {
+        foreach (string leg in route)
+            for (int step = 0; step < int.Parse(leg.Split(' ')[1]); step++)
+            {
+                Act();
+                Do("joystick " + leg.Split(' ')[0] + " 0.1");
+            }
+        Act();
+    }
+
+    // Closes popups and uses the action button on what is in sight (a monster, a door, a chest, someone to talk to), a
+    // few times at most.
+    private void Act()
+    {
+        for (int i = 0; i < 12; i++)
+        {
+            string look = Do("look");
+            if (Close(look))
+                continue;
+            if (!look.Contains("m_targetName:"))
+                return;
+            Do("press Action 1");
+        }
     }
 
     // Plays on as a player would until the look says so or the dungeon is left: fights what is in sight, walks up the
@@ -299,13 +412,9 @@ sealed class Session : IDisposable
             string look = Do("look");
             if (until(look) || !look.Contains("scene Game") || look.Contains("Defeated!"))
                 return look;
-            if (look.Contains("[RewardPopupModel]"))
-                Do("Reward.ButtonContinue");
-            else if (look.Contains("Game/LevelUp/m_headingModel ["))
-                Do("m_headingModel.ButtonExit");
-            else if (look.Contains("Game/Ok [PopupOneModel]"))
-                Do("Ok.ButtonOptionOne");
-            else if (look.Contains("m_targetName:") && fights++ < 12)
+            if (Close(look))
+                continue;
+            if (look.Contains("m_targetName:") && fights++ < 12)
             {
                 Do("press Action 1");
                 quiet = 0;
