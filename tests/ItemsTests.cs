@@ -99,6 +99,24 @@ namespace Dungeon.Tests
         }
 
         [Fact]
+        public void OngoingAspectHurtsEachIntervalLessTheResistAndWearsOff()
+        {
+            UseMaster(10);
+            AspectOngoingData burn = Set(new AspectOngoingData(), "m_duration", 5, "m_damage", 3, "m_interval", 2, "m_tunes", new List<TraitTune>());
+            AspectOngoing ongoing = new AspectOngoing(null, Make<AspectInfo>("Fire", "m_kind", AspectInfo.Kind.FIRE, "m_ongoingData", burn));
+            Attributes defender = Traits();
+            defender.TuneResist(new AspectTune(AspectInfo.Kind.FIRE, 1));
+            List<int> hurt = new List<int>();
+            for (bool over = false; !over; )
+            {
+                int damage;
+                over = ongoing.IsComplete(1f, defender, out damage);
+                hurt.Add(damage);
+            }
+            Assert.Equal(new[] { 0, 20, 0, 20, 0 }, hurt);
+        }
+
+        [Fact]
         public void CoolDownRunsOut()
         {
             AssaultCoolDown coolDown = new AssaultCoolDown();

@@ -71,20 +71,7 @@ public class KitTests
     [Fact]
     public void CollidersFollowTheTilesAndTheGameSetsAndClearsItsBits()
     {
-        TileSet tileSet = ScriptableObject.CreateInstance<TileSet>();
-        tileSet.AddTile(Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero, 1f), 0);
-        tileSet.GetTileData(0).SetCollider(true);
-        TileStack stack = ScriptableObject.CreateInstance<TileStack>();
-        stack.InitializeStack(tileSet, 5, 5, 5);
-        while (stack.submapCount <= GameScene.CEILING_DEPTH + 1)
-        {
-            stack.AddSubmap(null);
-        }
-        stack.GetSubmap(GameScene.WALL_DEPTH).SetCell(1, 1, 0, 0f);
-
-        TileManager manager = new GameObject("TileManager").AddComponent<TileManager>();
-        manager.InitializeLevel(stack, 1f, new Camera[0], 2, 0);
-        TileLayer layer = manager.tileLayer;
+        TileLayer layer = Layer(5, new Int2(1, 1));
         Int2 wall = new Int2(1, 1), floor = new Int2(2, 2);
         Assert.Equal(GameScene.WALL_COLLIDER_MASK, layer.GetColliders(wall));
         Assert.Equal(0, layer.GetColliders(floor));
@@ -110,6 +97,43 @@ public class KitTests
         cell.ResetCollider(floor, GameScene.VISIBLE_COLLIDER_MASK);
         Assert.Equal(floor, cell.pos);
         Assert.Equal(0, cell.GetCollider());
+    }
+
+    // A square level of this size with a wall tile on these cells.
+    static TileLayer Layer(int size, params Int2[] walls)
+    {
+        TileSet tileSet = ScriptableObject.CreateInstance<TileSet>();
+        tileSet.AddTile(Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero, 1f), 0);
+        tileSet.GetTileData(0).SetCollider(true);
+        TileStack stack = ScriptableObject.CreateInstance<TileStack>();
+        stack.InitializeStack(tileSet, size, size, size);
+        while (stack.submapCount <= GameScene.CEILING_DEPTH + 1)
+        {
+            stack.AddSubmap(null);
+        }
+        foreach (Int2 wall in walls)
+        {
+            stack.GetSubmap(GameScene.WALL_DEPTH).SetCell(wall.x, wall.y, 0, 0f);
+        }
+        TileManager manager = new GameObject("TileManager").AddComponent<TileManager>();
+        manager.InitializeLevel(stack, 1f, new Camera[0], 2, 0);
+        return manager.tileLayer;
+    }
+
+    [Fact]
+    public void SightReachesItsRangeAndWallsShowButHideWhatIsBehind()
+    {
+        // as MapModel.SetLineOfSight: from the hero's cell, walls and doors stop the sight
+        TileLayer layer = Layer(13, new Int2(8, 5), new Int2(8, 6), new Int2(8, 7));
+        HashSet<Int2> seen = new HashSet<Int2>();
+        new FovShadow().SetVisibleMap(layer.GetColliderCell(new Int2(6, 6)), 4, FovShadow.Walls.SHOW, GameScene.WALL_COLLIDER_MASK | GameScene.DOOR_COLLIDER_MASK,
+            (cell, visible) => seen.Add(cell.pos));
+        Assert.Contains(new Int2(6, 6), seen);
+        Assert.Contains(new Int2(2, 6), seen);
+        Assert.Contains(new Int2(8, 6), seen); // the wall itself
+        Assert.DoesNotContain(new Int2(9, 6), seen); // behind it
+        Assert.Contains(new Int2(9, 9), seen); // past its end
+        Assert.DoesNotContain(new Int2(1, 6), seen); // out of range
     }
 
     [Theory]
