@@ -96,11 +96,6 @@ namespace UnityEngine
                 m_pixels[y * m_width + x] = color;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            return (x >= 0 && y >= 0 && x < m_width && y < m_height) ? m_pixels[y * m_width + x] : new Color();
-        }
-
         // Nothing is drawn here, so the screen reads back blank.
         public void ReadPixels(Rect source, int destX, int destY)
         {

@@ -19,11 +19,6 @@ namespace UnityEngine.Audio
             m_values[name] = value;
             return true;
         }
-
-        public bool GetFloat(string name, out float value)
-        {
-            return m_values.TryGetValue(name, out value);
-        }
     }
 }
 
@@ -62,7 +57,6 @@ namespace UnityEngine.SceneManagement
 
     public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
     }
 
     public class SceneManager

@@ -1,5 +1,5 @@
-// Stand-in for Unity: UnityEvents. Persistent calls (set in data files: a target object, a method, an optional argument)
-// and listeners added at run time are both called by Invoke.
+// Stand-in for Unity: UnityEvents. Invoke calls the persistent calls (set in data files: a target object, a method,
+// an optional argument).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -76,36 +76,18 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        private readonly List<Action> m_listeners = new List<Action>();
-
-        public void AddListener(Action call)
-        {
-            m_listeners.Add(call);
-        }
-
         public void Invoke()
         {
             InvokePersistent(new object[0]);
-            foreach (Action listener in m_listeners.ToArray())
-                listener();
         }
     }
 
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        private readonly List<Action<T0>> m_listeners = new List<Action<T0>>();
-
-        public void AddListener(Action<T0> call)
-        {
-            m_listeners.Add(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
-            foreach (Action<T0> listener in m_listeners.ToArray())
-                listener(arg0);
         }
     }
 }

@@ -104,11 +104,6 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get { return m_OnClick; }
-        }
     }
 
     public class Slider : Selectable
@@ -127,7 +122,6 @@ namespace UnityEngine.UI
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
         public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 
         public float value
         {
@@ -174,8 +168,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
-
         public bool isOn
         {
             get { return m_IsOn; }
@@ -204,9 +196,6 @@ namespace UnityEngine.UI
         [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
 
         public string text
         {
