@@ -102,8 +102,6 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : UnityEvent
         {
         }
-
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable
