@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 namespace Dungeon.Tests
 {
@@ -162,20 +163,6 @@ namespace Dungeon.Tests
         private static T Create<T>(ScriptableObject data, PlunderSave save)
         {
             return (T)typeof(T).GetMethod("Factory", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data, save });
-        }
-
-        private static T Make<T>(string name, params object[] fields) where T : ScriptableObject
-        {
-            T asset = Set(ScriptableObject.CreateInstance<T>(), fields);
-            asset.name = name;
-            return asset;
-        }
-
-        private static T Set<T>(T target, params object[] fields)
-        {
-            for (int i = 0; i < fields.Length; i += 2)
-                typeof(T).GetField((string)fields[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, fields[i + 1]);
-            return target;
         }
     }
 }

@@ -6,6 +6,7 @@ using FunSound;
 using QuareVia;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 namespace DungeonTests
 {
@@ -142,13 +143,6 @@ namespace DungeonTests
         private static void Static(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-        }
-
-        private static T Set<T>(T target, params object[] fields)
-        {
-            for (int i = 0; i < fields.Length; i += 2)
-                typeof(T).GetField((string)fields[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, fields[i + 1]);
-            return target;
         }
     }
 }

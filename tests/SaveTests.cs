@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Xml;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 namespace Dungeon.Tests
 {
@@ -179,20 +180,6 @@ namespace Dungeon.Tests
             IDictionary registry = (IDictionary)owner.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             registry.Add(key, value);
             m_undo.Add(() => registry.Remove(key));
-        }
-
-        private static T Make<T>(string name, params object[] fields) where T : ScriptableObject
-        {
-            T asset = Set(ScriptableObject.CreateInstance<T>(), fields);
-            asset.name = name;
-            return asset;
-        }
-
-        private static T Set<T>(T target, params object[] fields)
-        {
-            for (int i = 0; i < fields.Length; i += 2)
-                typeof(T).GetField((string)fields[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, fields[i + 1]);
-            return target;
         }
     }
 }

@@ -19,8 +19,7 @@ namespace DungeonTests
             GameObject headingObject = new GameObject("Heading");
             SceneExitModel exit = headingObject.AddComponent<SceneExitModel>();
             SceneHeadingModel heading = headingObject.AddComponent<SceneHeadingModel>();
-            Set(heading, "m_headingText", headingObject.AddComponent<Text>());
-            Set(heading, "m_exitModel", exit);
+            Fields.Set(heading, "m_headingText", headingObject.AddComponent<Text>(), "m_exitModel", exit);
             bool tooManyItems = true;
             try
             {
@@ -57,11 +56,6 @@ namespace DungeonTests
             {
                 Assert.Equal(cycle[i], TipText.GetPreviousTip(TipText.Category.GAME));
             }
-        }
-
-        static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
     }
 }
