@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 namespace Dungeon.Tests
 {
@@ -61,13 +62,6 @@ namespace Dungeon.Tests
         {
             object[] args = { plunder, autoSell, null, null };
             return typeof(Inventory).GetMethod("AddPlunder", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pack, args).ToString();
-        }
-
-        private static T Set<T>(T target, params object[] fields)
-        {
-            for (int i = 0; i < fields.Length; i += 2)
-                typeof(T).GetField((string)fields[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, fields[i + 1]);
-            return target;
         }
     }
 }
