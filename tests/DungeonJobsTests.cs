@@ -2,6 +2,7 @@
 // line blocks, monsters and loot), so these runs read what the host prints after each line and play on from it.
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -15,9 +16,10 @@ public class DungeonJobsTests
         "ButtonGraduate", "ButtonExit", "Graduation.ButtonOptionOne" };
     private static readonly string[] Abandon = { "GameScene.ButtonExit", "Ok.ButtonOptionOne" };
 
-    private static string[] Hero(int vocation, params string[] more)
+    // A new hero with this choice made on the character screen.
+    private static string[] Hero(string choice, params string[] more)
     {
-        return Fighter.Take(2).Concat(new[] { "Vocations.SetSelectedIndex " + vocation }).Concat(Fighter.Skip(2)).Concat(more).ToArray();
+        return Fighter.Take(2).Concat(new[] { choice }).Concat(Fighter.Skip(2)).Concat(more).ToArray();
     }
 
     private static int Number(string look, string text)
@@ -76,7 +78,7 @@ public class DungeonJobsTests
     {
         using (Session run = new Session())
         {
-            run.Do(Hero(vocation, "DungeonView.OnButton"));
+            run.Do(Hero("Vocations.SetSelectedIndex " + vocation, "DungeonView.OnButton"));
             run.Explore(look => look.Contains("m_targetName"));
             for (int i = 0; i < 30 && !run.Do("press Secondary 0.3", "press Primary 0.3", "press Action 1", "look").Contains("m_plunderName"); i++)
             {
@@ -119,7 +121,7 @@ public class DungeonJobsTests
         using (Session run = new Session(true))
         {
             // a wizard of level 4 (30000 experience): Flame, Ward and Frost Staff are known
-            run.Do(Hero(2, "Settings.OnTabButton", "Debug.OnTabButton"));
+            run.Do(Hero("Vocations.SetSelectedIndex 2", "Settings.OnTabButton", "Debug.OnTabButton"));
             run.Do(Enumerable.Repeat("ButtonExperiencePlus", 30).ToArray());
             run.Do("ButtonExit", "DungeonView.OnButton", "ButtonShowSummary", "Ready.OnTabButton",
                 "Slot3.OnButton", "OnButton@3", "ButtonChoiceAccepted", "Slot4.OnButton", "OnButton@4", "ButtonChoiceAccepted",
@@ -144,6 +146,15 @@ public class DungeonJobsTests
         }
     }
 
+    // Seen by the next block's monsters, the hero goes back to the start block's gap and waits there, against the map's edge.
+    private static string Wait(Session run, Func<string, bool> until)
+    {
+        string look = run.Do("joystick U 2", "joystick D 3", "look");
+        for (int i = 0; i < 200 && !until(look); i++)
+            look = run.Do("joystick D 1", "look");
+        return look;
+    }
+
     [Fact]
     public void LowHealthDrinksAPotionAndEntryTopsThemUp()
     {
@@ -152,10 +163,7 @@ public class DungeonJobsTests
             run.Do(Fighter);
             Assert.Contains("type=\"Potion\" variant=\"Potion\" degrade=\"0\" uses=\"0\"", run.play.File("save_0.txt"));
             Assert.Contains("m_potionText: 5", run.Do("DungeonView.OnButton", "look")); // the academy's minimum
-            // seen by the next block's monsters, then back to the start block's gap, waiting there against the map's edge
-            string look = run.Do("joystick U 2", "joystick D 3", "look");
-            for (int i = 0; i < 150 && look.Contains("m_potionText: 5"); i++)
-                look = run.Do("joystick D 1", "look");
+            string look = Wait(run, seen => !seen.Contains("m_potionText: 5"));
             Assert.Contains("m_potionText: 4", look);
             Assert.InRange(Number(look, "m_heartText: "), 31, 121); // drunk before a quarter was left
             Play.NoError(run.End());
@@ -167,8 +175,8 @@ public class DungeonJobsTests
     {
         Play play = new Play();
         play.Run(Fighter);
-        string save = System.IO.Path.Combine(play.folder, "save_0.txt");
-        System.IO.File.WriteAllText(save, System.IO.File.ReadAllText(save).Replace("experience=\"0\"", "experience=\"1990\""));
+        string save = Path.Combine(play.folder, "save_0.txt");
+        File.WriteAllText(save, File.ReadAllText(save).Replace("experience=\"0\"", "experience=\"1990\""));
         using (Session run = new Session(play))
         {
             Assert.Contains("m_heartText: 121/121", run.Do("ButtonSkip", "OnSlotButton 0", "ButtonOptionTwo", "DungeonView.OnButton", "look"));
@@ -181,28 +189,19 @@ public class DungeonJobsTests
         }
     }
 
-    // Seen by the next block's monsters, the hero goes back to the start block's gap and waits there, against the map's edge.
-    private static string Wait(Session run, string until)
-    {
-        string look = run.Do("joystick U 2", "joystick D 3", "look");
-        for (int i = 0; i < 200 && !look.Contains(until); i++)
-            look = run.Do("joystick D 1", "look");
-        return look;
-    }
-
     [Fact]
     public void AbandonLeavesUnsavedUnlessTheDifficultyForbidsItAndDefeatSavesOrGoesToTheStore()
     {
         using (Session run = new Session(true))
         {
-            run.Do(Lines(Fighter.Take(2).Concat(new[] { "OnSliderChange 2" }).Concat(Fighter.Skip(2)).ToArray(), Graduate)); // no potions
+            run.Do(Hero("OnSliderChange 2", Graduate)); // no potions
             Assert.Contains("DIFFICULTY=\"2\"", run.play.File("save_0.txt"));
             string refused = run.Do("DungeonView.OnButton", "GameScene.ButtonExit", "look", "Exit.ButtonOptionTwo", "look");
             Assert.Contains("m_headingText: Abandon Disabled!", refused);
             Assert.Contains("Do you wish to save your progress?", refused);
             Assert.DoesNotContain("Abandon Disabled!", refused.Split("> Exit.ButtonOptionTwo")[1]); // cancelled: play on
 
-            Assert.Contains("m_headingText: Defeated!", Wait(run, "Defeated!"));
+            Assert.Contains("m_headingText: Defeated!", Wait(run, look => look.Contains("Defeated!")));
             string store = run.Do("Defeat.ButtonOptionTwo", "look", "Ok.ButtonOptionOne", "look", "Defeat.ButtonOptionOne", "look");
             Assert.Contains("You may not teleport and abandon progress at higher difficulty settings.", store);
             Assert.Contains("m_headingText: Defeated!", store.Split("> Ok.ButtonOptionOne")[1]);
@@ -220,7 +219,7 @@ public class DungeonJobsTests
             Assert.Equal(save, run.play.File("save_0.txt")); // nothing saved
 
             run.Do("DungeonView.OnButton");
-            Assert.Contains("m_headingText: Defeated!", Wait(run, "Defeated!"));
+            Assert.Contains("m_headingText: Defeated!", Wait(run, look => look.Contains("Defeated!")));
             string store = run.Do("Defeat.ButtonOptionTwo", "look", "Ok.ButtonOptionOne", "look");
             Assert.Contains("m_headingText: Teleport To Store", store);
             Assert.Contains("scene Store", store.Split("> Ok.ButtonOptionOne")[1]);
@@ -283,9 +282,9 @@ public class DungeonJobsTests
         Play play = new Play { debugBuild = true };
         play.Run(Lines(Fighter, "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true", "ButtonExit"));
         // a hero of level 2 with a star in the Cellar, and a mission in each of the academy's four arenas
-        string save = System.IO.Path.Combine(play.folder, "save_0.txt");
+        string save = Path.Combine(play.folder, "save_0.txt");
         string mission = "<mission title=\"{0}\" level=\"0\" arena=\"{1}\" template=\"{0}\" targetFirst=\"Finn\" targetLast=\"Smith\" trophies=\"0\" needed=\"3\" />";
-        System.IO.File.WriteAllText(save, System.IO.File.ReadAllText(save).Replace("experience=\"0\"", "experience=\"7000\"")
+        File.WriteAllText(save, File.ReadAllText(save).Replace("experience=\"0\"", "experience=\"7000\"")
             .Replace("<stars />", "<stars><region location=\"Cellar\" /></stars>")
             .Replace("<missions />", "<missions>" + string.Format(mission, "Brigand", "DungeonData:Cellar") + string.Format(mission, "Rescue", "RoadData:Lane")
                 + string.Format(mission, "RatHunt", "RoadData:Brook") + string.Format(mission, "Errand", "DungeonData:Crypt") + "</missions>"));
