@@ -2,14 +2,13 @@
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Play;
 
 public class AcademyTests
 {
-    private static readonly string[] Create = { "ButtonSkip", "OnSlotButton 0", "OnNameUpdate Mira", "ButtonCreate", "ButtonOptionTwo" };
-
     private static string[] Lines(params string[] lines)
     {
-        return Create.Concat(lines).ToArray();
+        return NewHero.Concat(lines).ToArray();
     }
 
     [Fact]

@@ -7,10 +7,10 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 public class DungeonJobsTests
 {
-    private static readonly string[] Fighter = { "ButtonSkip", "OnSlotButton 0", "OnNameUpdate Mira", "ButtonCreate", "ButtonOptionTwo" };
     // graduated (both academy dungeons open, no potions given any more), encounters on the way off
     private static readonly string[] Graduate = { "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true",
         "ButtonGraduate", "ButtonExit", "Graduation.ButtonOptionOne" };
@@ -19,7 +19,7 @@ public class DungeonJobsTests
     // A new hero with this choice made on the character screen.
     private static string[] Hero(string choice, params string[] more)
     {
-        return Fighter.Take(2).Concat(new[] { choice }).Concat(Fighter.Skip(2)).Concat(more).ToArray();
+        return NewHero.Take(2).Concat(new[] { choice }).Concat(NewHero.Skip(2)).Concat(more).ToArray();
     }
 
     private static int Number(string look, string text)
@@ -27,22 +27,12 @@ public class DungeonJobsTests
         return int.Parse(Regex.Match(look, Regex.Escape(text) + "([0-9]+)").Groups[1].Value);
     }
 
-    private static int Count(string text, string part)
-    {
-        return Regex.Matches(text, Regex.Escape(part)).Count;
-    }
-
-    private static string[] Lines(string[] start, params string[] more)
-    {
-        return start.Concat(more).ToArray();
-    }
-
     [Fact]
     public void EnteringBuildsTheDungeonAroundTheHeroAndARoadLoadsItsMap()
     {
         using (Session run = new Session(true))
         {
-            run.Do(Lines(Fighter, Graduate));
+            run.Do(Lines(NewHero, Graduate));
             string cellar = run.Do("DungeonView.OnButton", "look");
             Assert.Contains("scene Game", cellar);
             Assert.Contains("lastJunction=\"Cellar\"", run.play.File("save_0.txt"));
@@ -62,7 +52,7 @@ public class DungeonJobsTests
     [Fact]
     public void JoystickWalksWallsStopTheHeroAndHisSightAndTheSightFollowsHim()
     {
-        string[] looks = new Play().Run(Lines(Fighter, "DungeonView.OnButton", "look",
+        string[] looks = new Play().Run(Lines(NewHero, "DungeonView.OnButton", "look",
             "joystick UR 3", "joystick U 3", "look", // into the start block's top right corner: walls all round
             "joystick L 0.7", "joystick U 1", "look")).Split("> look"); // along the top wall to the gap and through it
         Play.NoError(looks[3]);
@@ -100,7 +90,7 @@ public class DungeonJobsTests
     {
         using (Session run = new Session())
         {
-            run.Do(Lines(Fighter, "DungeonView.OnButton"));
+            run.Do(Lines(NewHero, "DungeonView.OnButton"));
             string result = run.Explore(look => false);
             Assert.Contains("scene Result", result);
             int killed = Number(result, "m_monsterCount: "), total = Number(result, "m_monsterCount: " + killed + "/");
@@ -160,7 +150,7 @@ public class DungeonJobsTests
     {
         using (Session run = new Session())
         {
-            run.Do(Fighter);
+            run.Do(NewHero);
             Assert.Contains("type=\"Potion\" variant=\"Potion\" degrade=\"0\" uses=\"0\"", run.play.File("save_0.txt"));
             Assert.Contains("m_potionText: 5", run.Do("DungeonView.OnButton", "look")); // the academy's minimum
             string look = Wait(run, seen => !seen.Contains("m_potionText: 5"));
@@ -174,7 +164,7 @@ public class DungeonJobsTests
     public void AKillPastTheNextLevelRaisesItShowsItAndGrantsItsHitPoints()
     {
         Play play = new Play();
-        play.Run(Fighter);
+        play.Run(NewHero);
         string save = Path.Combine(play.folder, "save_0.txt");
         File.WriteAllText(save, File.ReadAllText(save).Replace("experience=\"0\"", "experience=\"1990\""));
         using (Session run = new Session(play))
@@ -210,7 +200,7 @@ public class DungeonJobsTests
         }
         using (Session run = new Session(true))
         {
-            run.Do(Lines(Fighter, Graduate));
+            run.Do(Lines(NewHero, Graduate));
             run.Do("DungeonView.OnButton");
             string save = run.play.File("save_0.txt");
             string abandoned = run.Do("joystick U 1", "GameScene.ButtonExit", "look", "Ok.ButtonOptionOne", "look");
@@ -231,7 +221,7 @@ public class DungeonJobsTests
     public void PopupsSetZoomVolumesAndMenuSideShowTheMapEquipThroughTheSummaryListTheReadySlotsAndPageTips()
     {
         Play play = new Play();
-        string[] looks = play.Run(Lines(Fighter, "Store.OnTabButton", "SlotList(Clone).OnListButton@4", "SlotItem(Clone).OnActionButton@2",
+        string[] looks = play.Run(Lines(NewHero, "Store.OnTabButton", "SlotList(Clone).OnListButton@4", "SlotItem(Clone).OnActionButton@2",
             "ButtonOptionOne", "ButtonExit", "DungeonView.OnButton", // a hood bought besides the cap
             "ButtonShowSettings", "look", "ButtonZoom 8", "ButtonSound 0.5", "ButtonAmbient 0.25", "ButtonCombat 0.2", "ButtonMenuSwap", "m_headingModel.ButtonExit",
             "ButtonShowMiniMap", "look", "m_headingModel.ButtonExit",
@@ -259,7 +249,7 @@ public class DungeonJobsTests
     {
         using (Session run = new Session())
         {
-            run.Do(Lines(Fighter, "DungeonView.OnButton"));
+            run.Do(Lines(NewHero, "DungeonView.OnButton"));
             // the start block's chest, beside its top left corner; its loot is drawn at random: enter again while it is empty
             string look = "";
             for (int i = 0; i < 10 && !look.Contains("m_targetName: Chest"); i++)
@@ -280,7 +270,7 @@ public class DungeonJobsTests
     public void BossAndPersonQuestsAndEachKindOfMissionAreFinishedRewardedAndSaved()
     {
         Play play = new Play { debugBuild = true };
-        play.Run(Lines(Fighter, "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true", "ButtonExit"));
+        play.Run(Lines(NewHero, "Settings.OnTabButton", "Debug.OnTabButton", "m_encounterToggle.OnToggleChange true", "ButtonExit"));
         // a hero of level 2 with a star in the Cellar, and a mission in each of the academy's four arenas
         string save = Path.Combine(play.folder, "save_0.txt");
         string mission = "<mission title=\"{0}\" level=\"0\" arena=\"{1}\" template=\"{0}\" targetFirst=\"Finn\" targetLast=\"Smith\" trophies=\"0\" needed=\"3\" />";

@@ -3,22 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 public class OutsideJobsTests
 {
-    // A new hero in slot 0 on the map, the game services prompt dismissed.
-    private static readonly string[] NewHero = { "ButtonSkip", "OnSlotButton 0", "OnNameUpdate Mira", "ButtonCreate", "ButtonOptionTwo" };
     private static readonly string[] Continue = { "ButtonSkip", "OnSlotButton 0", "ButtonOptionTwo" };
-
-    private static string[] Lines(string[] start, params string[] more)
-    {
-        return start.Concat(more).ToArray();
-    }
-
-    private static int Count(string text, string part)
-    {
-        return Regex.Matches(text, Regex.Escape(part)).Count;
-    }
 
     [Fact]
     public void MapShowsTheHeroWalksToADungeonAndTravelsAndWarnsOfFewPotions()

@@ -2,10 +2,15 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public sealed class Play
 {
+    // A new hero in slot 0 on the map, the game services prompt dismissed.
+    public static readonly string[] NewHero = { "ButtonSkip", "OnSlotButton 0", "OnNameUpdate Mira", "ButtonCreate", "ButtonOptionTwo" };
+
     public readonly string folder = Path.Combine(Path.GetTempPath(), "academy-" + Guid.NewGuid().ToString("N"));
     public bool debugBuild;
 
@@ -45,5 +50,15 @@ public sealed class Play
     {
         Assert.DoesNotContain("[Error]", output);
         Assert.DoesNotContain("[Exception]", output);
+    }
+
+    public static string[] Lines(string[] start, params string[] more)
+    {
+        return start.Concat(more).ToArray();
+    }
+
+    public static int Count(string text, string part)
+    {
+        return Regex.Matches(text, Regex.Escape(part)).Count;
     }
 }
