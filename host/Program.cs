@@ -4,6 +4,7 @@
 //                             a slider model's handler first moves its slider to the value, as a drag would
 //   joystick DIR [seconds]    hold the joystick toward U, UR, R, DR, D, DL, L or UL (default 0.5 s)
 //   press BUTTON [seconds]    hold an action button, named by its object (default 0.1 s)
+//   answer BUTTON             answer the rating prompt shown: Rate Us, No, Thanks or Later
 //   wait SECONDS              let the game run
 //   look                      print the texts, buttons and handlers active on screen
 // End of input quits.
@@ -12,6 +13,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Dungeon;
 using QuareVia;
 using UnityEngine;
@@ -60,6 +62,10 @@ public static class Program
             case "press":
                 Press(argument);
                 return;
+            case "answer":
+                if (MNRateUsPopup.shown == null || !MNRateUsPopup.shown.Answer(argument))
+                    Console.WriteLine("no rating prompt button on screen: " + argument);
+                return;
         }
         Call(command, argument);
     }
@@ -96,6 +102,40 @@ public static class Program
                     yield return (MonoBehaviour)c;
     }
 
+    // While a popup is open, only the behaviours inside the one shown answer, and the tab bar of a tab shown.
+    private static IEnumerable<MonoBehaviour> Answering()
+    {
+        Component popup = null, bar = null;
+        if (InterfaceStack.overlayCount > 0)
+            popup = (Component)((Stack<OverlayInterface>)typeof(InterfaceStack).GetField("m_overlayStack", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(InterfaceStack.instance)).Peek();
+        if (popup is TabModel)
+            bar = (Component)typeof(TabModel).GetProperty("tabBar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+        foreach (MonoBehaviour mb in OnScreen())
+        {
+            Transform t = mb.transform;
+            while (popup != null && t != null && t != popup.transform && (bar == null || t != bar.transform))
+                t = t.parent;
+            if (t != null)
+                yield return mb;
+        }
+    }
+
+    // The button a tap on a button's handler goes through: the behaviour's own input field named as the handler
+    // (OnDropButton, ButtonEquip: m_dropButton, m_equipButton), else its only one.
+    private static InputBase ButtonOf(MonoBehaviour mb, string handler)
+    {
+        if (!handler.Contains("Button"))
+            return null;
+        List<FieldInfo> fields = new List<FieldInfo>();
+        for (Type type = mb.GetType(); IsGameType(type); type = type.BaseType)
+            fields.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                .Where(f => typeof(InputBase).IsAssignableFrom(f.FieldType)));
+        Func<string, string> words = n => Regex.Replace(n, "^(m_|On)|Button", string.Empty, RegexOptions.IgnoreCase).ToLowerInvariant();
+        FieldInfo field = fields.FirstOrDefault(f => words(f.Name) == words(handler)) ?? (fields.Count == 1 ? fields[0] : null);
+        return field == null ? null : field.GetValue(mb) as InputBase;
+    }
+
     private static bool IsGameType(Type type)
     {
         return type.Assembly == typeof(InterfaceStack).Assembly;
@@ -114,7 +154,11 @@ public static class Program
         int at = name.IndexOf('@');
         if (at > 0)
         {
-            pick = int.Parse(name.Substring(at + 1), CultureInfo.InvariantCulture);
+            if (!int.TryParse(name.Substring(at + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out pick))
+            {
+                Console.WriteLine("not a number: " + name.Substring(at + 1));
+                return;
+            }
             name = name.Substring(0, at);
         }
         int dot = name.LastIndexOf('.');
@@ -126,7 +170,7 @@ public static class Program
         for (float t = 0f; t <= SETTLE_SECONDS && !Engine.quitRequested; t += FRAME_SECONDS)
         {
             List<KeyValuePair<MonoBehaviour, MethodInfo>> found = new List<KeyValuePair<MonoBehaviour, MethodInfo>>();
-            foreach (MonoBehaviour mb in OnScreen())
+            foreach (MonoBehaviour mb in Answering())
                 if (objectName == null || mb.gameObject.name == objectName || mb.GetType().Name == objectName)
                     foreach (MethodInfo m in Handlers(mb))
                         if (m.Name == name && (m.GetParameters().Length == 1) == (argument != null))
@@ -134,7 +178,23 @@ public static class Program
             if (found.Count >= pick && !InterfaceStack.inTransition)
             {
                 KeyValuePair<MonoBehaviour, MethodInfo> target = found[pick - 1];
-                object[] pass = argument == null ? new object[0] : new object[] { Parse(argument, target.Value.GetParameters()[0].ParameterType) };
+                InputBase button = ButtonOf(target.Key, name);
+                if (button != null && !button.interactable)
+                {
+                    Console.WriteLine("button disabled: " + name);
+                    return;
+                }
+                Type type = argument == null ? null : target.Value.GetParameters()[0].ParameterType;
+                object[] pass;
+                try
+                {
+                    pass = argument == null ? new object[0] : new object[] { Parse(argument, type) };
+                }
+                catch (Exception exception) when (exception is FormatException || exception is ArgumentException || exception is OverflowException)
+                {
+                    Console.WriteLine("not a " + type.Name + ": " + argument);
+                    return;
+                }
                 Slider slider = target.Key is SliderModel && argument != null ? target.Key.GetComponentInChildren<Slider>(true) : null;
                 if (slider != null)
                 {
@@ -221,6 +281,7 @@ public static class Program
     private static void Look()
     {
         Console.WriteLine("scene " + Engine.activeSceneName);
+        List<MonoBehaviour> answering = Answering().ToList();
         foreach (MonoBehaviour mb in OnScreen())
         {
             string path = Path(mb.transform);
@@ -228,7 +289,7 @@ public static class Program
                 Console.WriteLine("  text   " + path + ": " + ((Text)mb).text.Replace("\n", " / "));
             else if (mb is InputBase)
                 Console.WriteLine("  button " + path + (((InputBase)mb).interactable ? string.Empty : " (disabled)"));
-            else if (IsGameType(mb.GetType()))
+            else if (IsGameType(mb.GetType()) && answering.Contains(mb))
             {
                 string handlers = string.Join(", ", Handlers(mb).Where(m => IsHandlerName(m.Name)).Select(m => m.Name + (m.GetParameters().Length == 1 ? " <" + m.GetParameters()[0].ParameterType.Name + ">" : string.Empty)));
                 if (handlers.Length > 0)

@@ -18,7 +18,15 @@ public class AcademyTests
         Play.NoError(output);
         Assert.Contains("m_headingText: Finish Lessons", output);
         Assert.DoesNotContain("scene Game", output);
+    }
+
+    [Fact]
+    public void GateIsRefusedBeforeTheDiploma()
+    {
+        string output = new Play().Run(Lines("NavigateView.OnButton", "wait 3", "look"));
+        Assert.Contains("button disabled: OnButton", output);
         Assert.Contains("Gate/NavigateView(Clone)/m_input (disabled)", output);
+        Assert.DoesNotContain("m_regionName: Strats", output);
     }
 
     [Fact]

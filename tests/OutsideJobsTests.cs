@@ -41,7 +41,7 @@ public class OutsideJobsTests
     {
         Play play = new Play { debugBuild = true };
         string[] looks = play.Run(Lines(NewHero, "Quests.OnTabButton", "look", "QuestItem(Clone).OnItemButton@2", "look",
-            "Settings.OnTabButton", "Debug.OnTabButton", "ButtonAlmostHero", "ButtonExit", "Quests.OnTabButton", "look")).Split("> look");
+            "Settings.OnTabButton", "Debug.OnTabButton", "ButtonAlmostHero", "ButtonExit", "Graduation.ButtonOptionOne", "Quests.OnTabButton", "look")).Split("> look");
         Play.NoError(looks[3]);
         Assert.Contains("m_name: The Grey Menace", looks[1]);
         Assert.Contains("m_state: AVAILABLE", looks[1]);
@@ -125,7 +125,7 @@ public class OutsideJobsTests
             "Player.OnTabButton", "m_potionSlider.OnSliderChange 3", "m_repairSlider.OnSliderChange 4",
             "m_sellCommonToggle.OnToggleChange true", "m_sellPlus2Toggle.OnToggleChange true", "look",
             "Debug.OnTabButton", "ButtonGoldPlus", "ButtonGoldPlus", "ButtonGoldMinus", "ButtonExperiencePlus", "m_encounterToggle.OnToggleChange true", "look",
-            "ButtonGraduate", "ButtonExit", "look", "Settings.OnTabButton", "Debug.OnTabButton", "ButtonAlmostHero", "ButtonResetQuests", "ButtonExit")).Split("> look");
+            "ButtonGraduate", "ButtonExit", "look", "Graduation.ButtonOptionOne", "ButtonExit", "Settings.OnTabButton", "Debug.OnTabButton", "ButtonAlmostHero", "ButtonResetQuests", "ButtonExit")).Split("> look");
         Play.NoError(looks[3]);
         Assert.Contains("m_potionSlider/m_value: 3", looks[1]);
         Assert.Contains("m_repairSlider/m_value: 20%", looks[1]);

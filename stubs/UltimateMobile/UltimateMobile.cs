@@ -111,9 +111,11 @@ public static class UM_ShareUtility
     }
 }
 
-// The native "rate us" dialog: printed; the player's answer is not asked for here, so no listener is called.
+// The native "rate us" dialog: printed, and shown until one of its buttons is answered.
 public class MNRateUsPopup
 {
+    public static MNRateUsPopup shown;
+
     private readonly string m_title;
     private readonly string m_message;
     private readonly string[] m_buttons;
@@ -139,5 +141,17 @@ public class MNRateUsPopup
     public void Show()
     {
         Console.WriteLine("[RateUs] " + m_title + " " + m_message + " [" + string.Join("] [", m_buttons) + "] " + m_url);
+        shown = this;
+    }
+
+    // A tap on the button with this text: the dialog closes and that button's listener is called.
+    public bool Answer(string button)
+    {
+        int index = Array.IndexOf(m_buttons, button);
+        if (index < 0)
+            return false;
+        shown = null;
+        (index == 0 ? m_rate : index == 1 ? m_decline : m_remind)();
+        return true;
     }
 }
