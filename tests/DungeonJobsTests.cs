@@ -97,6 +97,7 @@ public class DungeonJobsTests
             Assert.Contains("m_monsterPercent: " + killed * 100 / total + "%", result);
             Assert.Contains(killed == total ? "You earned your first star!" : "No new star this time.", result);
             Assert.Contains("m_starCount: " + (killed == total ? 1 : 0) + "/", run.Do("ButtonDone", "look"));
+            Assert.Contains("clears=\"" + (killed == total ? 1 : 0) + "\"", run.play.File("folio.txt"));
             Assert.Contains("lastJunction=\"Cellar\"", run.play.File("save_0.txt"));
 
             run.Do("RoadView.OnButton", "wait 2");
@@ -305,7 +306,7 @@ public class DungeonJobsTests
             Assert.Contains("<missions />", play.File("save_0.txt"));
             foreach (string done in new[] { "Old Grey is dead and the cellar is quiet.", "will trouble <color=aqua>Academy</color> no more.",
                 "is safe, and <color=aqua>Academy's</color> folk are grateful.", "of <color=aqua>Academy</color> are fewer now.",
-                "Master Orrin is found, and gives you a gem from Strats.", "thanks you and gives you" })
+                "Master Orrin is found, and gives you a gem from Strats.", "of <color=aqua>Academy</color> thanks you for the news." })
                 Assert.Contains(done, run.printed); // each reward's popup
             Play.NoError(run.End());
         }

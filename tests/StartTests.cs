@@ -45,11 +45,11 @@ public class StartTests
     [Fact]
     public void TitleReachesSettingsCreditsAndBothFolios()
     {
-        string output = new Play().Run("ButtonSkip", "ButtonSettings", "look", "ButtonExit", "ButtonCredits", "look", "ButtonExit",
-            "ButtonMonsters", "look", "ButtonExit", "ButtonPlunders", "look", "ButtonExit", "look");
+        string output = new Play().Run(Play.Lines(Play.NewHero, "ButtonExit", "ButtonSettings", "look", "ButtonExit", "ButtonCredits", "look", "ButtonExit",
+            "ButtonMonsters", "look", "ButtonExit", "ButtonPlunders", "look", "ButtonExit", "look"));
         string[] looks = output.Split("> look");
         Assert.Contains("scene Settings", looks[1]);
-        Assert.Contains("button Settings/Tabs/Player/m_button (disabled)", looks[1]); // no save loaded: no player settings
+        Assert.Contains("button Settings/Tabs/Player/m_button (disabled)", looks[1]); // a hero played, but on the title no save is loaded
         Assert.Contains("scene Credits", looks[2]);
         Assert.Contains("scene MonsterFolio", looks[3]);
         Assert.Contains("scene PlunderFolio", looks[4]);

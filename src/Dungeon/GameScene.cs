@@ -1381,6 +1381,10 @@ namespace Dungeon
             {
                 // Revisit stars here regardless of whether completed or forced exit.
                 int star = m_initialStars;
+                if (Monster.monsters.Count <= 0)
+                {
+                    Master.instance.IncrementFolioClears();
+                }
 
                 // Increment star count for successful game monster defeat.
                 if (star < 3 && Monster.monsters.Count <= 0)

@@ -138,11 +138,6 @@ namespace UnityEngine
             return m_gameObject.GetComponent<T>();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return m_gameObject.GetComponentInChildren<T>(false);
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return m_gameObject.GetComponentInChildren<T>(includeInactive);

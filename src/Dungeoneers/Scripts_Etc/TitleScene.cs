@@ -7,7 +7,7 @@ namespace Dungeon
 	// The title screen: the four save slots, and the ways to settings, credits and the folios
 	public class TitleScene : MonoBehaviour
 	{
-		#region INTERFACE
+		#region Members
 		
 		[SerializeField, Header("UI")] private SceneModel m_sceneModel = null;
 		[SerializeField] private Text[] m_slotTexts = null;
@@ -28,6 +28,7 @@ namespace Dungeon
 		void Start()
 		{
 			Master.instance.PlayTheme(m_themeSound);
+			Master.instance.ClearGameSave();
 			RefreshSlots();
 		}
 		
