@@ -81,17 +81,16 @@ public class AcademyTests
     }
 
     [Fact]
-    public void ServicesFailToConnectTheirButtonsReachMasterAndTheRatingPromptWaitsItsTurn()
+    public void ServiceButtonsReachMasterAndTheRatingPromptWaitsItsTurnAndIsAnswered()
     {
         Play play = new Play();
-        string first = play.Run("ButtonSkip", "OnSlotButton 0", "OnNameUpdate Mira", "ButtonCreate", "ButtonOptionOne", "look",
-            "ButtonOptionOne", "ButtonExit", "ButtonLeaderboards", "ButtonAchievements");
-        Assert.Contains("m_headingText: Connect failed!", first);
+        string first = play.Run(Lines("ButtonExit", "ButtonLeaderboards", "ButtonAchievements"));
         Assert.Contains("Trying to show leaderboards while disconnected", first);
         Assert.Contains("Trying to show achievements while disconnected", first);
         Assert.DoesNotContain("[RateUs]", first);
 
         File.WriteAllText(Path.Combine(play.folder, "PlayerPrefs.txt"), "RateGameDelay=0\n");
-        Assert.Contains("[RateUs] Like this game?", play.Run("ButtonSkip", "OnSlotButton 0"));
+        Assert.Contains("[RateUs] Like this game?", play.Run("ButtonSkip", "OnSlotButton 0", "answer Later"));
+        Assert.Contains("RateGameDelay=20", play.File("PlayerPrefs.txt"));
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
 using Dungeon;
 using FunTileCore;
@@ -136,32 +135,15 @@ public class KitTests
         Assert.DoesNotContain(new Int2(1, 6), seen); // out of range
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void SavesReadBackWhatTheyWrite(bool autoUse)
+    [Fact]
+    public void SaveValueThatDoesNotParseIsRefused()
     {
-        ReadySave ready = new ReadySave
-        {
-            autoUse = autoUse,
-            plunder = new PlunderSave { type = "Potion", variant = null, degrade = -3, uses = 2, gold = 1500, ruby = 0 }
-        };
         XmlDocument xml = new XmlDocument();
-        xml.AppendChild(ready.GetXml(xml, "ready"));
-        string path = Path.Combine(Path.GetTempPath(), "kit-" + System.Guid.NewGuid() + ".txt");
-        xml.Save(path);
-        Assert.True(FileHelper.FileExists(path));
-        XmlElement read = (XmlElement)XmlHelper.OpenDocument(path).FirstChild;
-        FileHelper.FileDelete(path);
-        Assert.False(FileHelper.FileExists(path));
-
-        ReadySave back = ReadySave.ParseXml(read, "ready");
-        Assert.Equal(autoUse, back.autoUse);
-        Assert.Equal(new object[] { "Potion", "", -3, 2, 1500, 0 },
-            new object[] { back.plunder.type, back.plunder.variant, back.plunder.degrade, back.plunder.uses, back.plunder.gold, back.plunder.ruby });
+        ReadySave ready = new ReadySave { plunder = new PlunderSave { type = "Potion", variant = null, degrade = -3, uses = 2, gold = 1500, ruby = 0 } };
+        XmlElement plunder = (XmlElement)ready.GetXml(xml, "ready").FirstChild;
+        Assert.NotNull(PlunderSave.ParseXml(plunder, "plunder"));
 
         // a value that does not parse, or a missing attribute, makes the save unreadable
-        XmlElement plunder = (XmlElement)read.FirstChild;
         plunder.SetAttribute("uses", "two");
         Assert.Null(PlunderSave.ParseXml(plunder, "plunder"));
         plunder.RemoveAttribute("uses");

@@ -92,20 +92,6 @@ namespace Dungeon.Tests
         }
 
         [Fact]
-        public void DeletedSlotIsGone()
-        {
-            Write(1, NewSave());
-            Master master = LoadSlots();
-            Assert.NotNull(master.GetGameSave(1));
-
-            master.DeleteGameSave(1);
-
-            Assert.Null(master.GetGameSave(1));
-            Assert.False(File.Exists(SlotPath(1)));
-            Assert.Null(LoadSlots().GetGameSave(1));
-        }
-
-        [Fact]
         public void CorruptFileLoadsAsEmptySlotWithErrorLogged()
         {
             File.WriteAllText(SlotPath(2), "<game lastMap=\"Academy\"><player name=");

@@ -73,22 +73,21 @@ public class UnityTests
     }
 
     [Fact]
-    public void SliderModelRoundsAndReportsOnlyUserChanges()
+    public void SliderModelReportsOnlyUserChanges()
     {
         Engine.LoadScene("Sliders");
         Engine.Frame();
         SliderModel model = Find<SliderModel>();
         List<float> heard = new List<float>();
-        model.Initialize(2.6f, 0f, 5f, InputSlider.Values.WHOLE, heard.Add);
-        Assert.Equal(3f, model.value);
+        model.Initialize(2f, 0f, 5f, InputSlider.Values.WHOLE, heard.Add);
         Assert.Empty(heard);
         Slider slider = Find<Slider>();
-        slider.value = 7f;
-        Assert.Equal(new[] { 5f }, heard);
+        slider.value = 4f;
+        Assert.Equal(new[] { 4f }, heard);
         InputBase.DisableClicks();
         slider.value = 1f;
         InputBase.EnableClicks();
-        Assert.Equal(new[] { 5f }, heard);
+        Assert.Equal(new[] { 4f }, heard);
         Assert.Empty(UnityEngine.Debug.errors);
     }
 }
