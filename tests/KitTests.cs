@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Dungeon;
 using FunTileCore;
@@ -70,7 +72,7 @@ public class KitTests
     [Fact]
     public void CollidersFollowTheTilesAndTheGameSetsAndClearsItsBits()
     {
-        TileLayer layer = Layer(5, new Int2(1, 1));
+        TileLayer layer = Layer(5, new Camera[0], new Int2(1, 1));
         Int2 wall = new Int2(1, 1), floor = new Int2(2, 2);
         Assert.Equal(GameScene.WALL_COLLIDER_MASK, layer.GetColliders(wall));
         Assert.Equal(0, layer.GetColliders(floor));
@@ -98,8 +100,8 @@ public class KitTests
         Assert.Equal(0, cell.GetCollider());
     }
 
-    // A square level of this size with a wall tile on these cells.
-    static TileLayer Layer(int size, params Int2[] walls)
+    // A square level of this size with a wall tile on these cells, seen by these cameras.
+    static TileLayer Layer(int size, Camera[] cameras, params Int2[] walls)
     {
         TileSet tileSet = ScriptableObject.CreateInstance<TileSet>();
         tileSet.AddTile(Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero, 1f), 0);
@@ -115,7 +117,7 @@ public class KitTests
             stack.GetSubmap(GameScene.WALL_DEPTH).SetCell(wall.x, wall.y, 0, 0f);
         }
         TileManager manager = new GameObject("TileManager").AddComponent<TileManager>();
-        manager.InitializeLevel(stack, 1f, new Camera[0], 2, 0);
+        manager.InitializeLevel(stack, 1f, cameras, 2, 0);
         return manager.tileLayer;
     }
 
@@ -123,7 +125,7 @@ public class KitTests
     public void SightReachesItsRangeAndWallsShowButHideWhatIsBehind()
     {
         // as MapModel.SetLineOfSight: from the hero's cell, walls and doors stop the sight
-        TileLayer layer = Layer(13, new Int2(8, 5), new Int2(8, 6), new Int2(8, 7));
+        TileLayer layer = Layer(13, new Camera[0], new Int2(8, 5), new Int2(8, 6), new Int2(8, 7));
         HashSet<Int2> seen = new HashSet<Int2>();
         new FovShadow().SetVisibleMap(layer.GetColliderCell(new Int2(6, 6)), 4, FovShadow.Walls.SHOW, GameScene.WALL_COLLIDER_MASK | GameScene.DOOR_COLLIDER_MASK,
             (cell, visible) => seen.Add(cell.pos));
@@ -169,5 +171,80 @@ public class KitTests
         map.SetTile(3, 1, TileData.TILE_EMPTY);
         Assert.True(map.CopyBlock(0, 0, TileMap.Rotation.ANGLE_0, block, new IntRect(-2, 0, 9, 9)));
         Assert.Equal(7u, map.GetTile(3, 1));
+    }
+
+    [Fact]
+    public void BlockTurnedAQuarterTakesItsTurnedPlace()
+    {
+        TileMap row = new TileMap("row", 3, 1, BoolReset.RESET);
+        for (int x = 0; x < 3; x++)
+        {
+            row.SetTile(x, 0, (uint)x + 1);
+        }
+        TileMap map = new TileMap("map", 4, 4, BoolReset.RESET);
+        Assert.True(map.CopyBlock(0, 1, TileMap.Rotation.ANGLE_90, row, new IntRect(0, 0, 3, 1))); // a column, from the bottom up
+        Assert.Equal(new[] { 1u, 2u, 3u }, new[] { map.GetTile(0, 1), map.GetTile(0, 2), map.GetTile(0, 3) });
+        Assert.True(map.CopyBlock(1, 0, TileMap.Rotation.ANGLE_270, row, new IntRect(0, 0, 3, 1))); // from the top down
+        Assert.Equal(new[] { 3u, 2u, 1u }, new[] { map.GetTile(1, 0), map.GetTile(1, 1), map.GetTile(1, 2) });
+        Assert.False(map.CopyBlock(2, 2, TileMap.Rotation.ANGLE_90, row, new IntRect(0, 0, 3, 1))); // its column would leave the map
+    }
+
+    [Fact]
+    public void DeletedRolesAndTilesLeaveTheirListsAndRolesStayTheTopLayer()
+    {
+        RoleSet roles = ScriptableObject.CreateInstance<RoleSet>();
+        uint exit = roles.AddRole(new GameObject("Exit").AddComponent<RoleExit>());
+        uint door = roles.AddRole(new GameObject("Door").AddComponent<RoleDoor>());
+        Assert.True(roles.AddOrder(2, exit)); // listed twice
+        Assert.True(roles.DeleteRole(exit)); // leaves one of its orders
+        Assert.Null(roles.GetSprite(exit));
+        Assert.False(roles.AddOrder(0, exit));
+        Assert.True(roles.RefreshOrder(BoolLog.OFF));
+        Assert.Equal(1, roles.roleCount);
+        roles.RemoveOrder(0);
+        Assert.True(roles.AddOrder(0, door)); // an existing role, past the orders' count
+        Assert.Equal(door, roles.GetOrderRole(0));
+        roles.ClearList();
+        roles.RefreshOrder(BoolLog.OFF);
+        Assert.Equal(0, roles.roleCount);
+
+        TileSet tiles = ScriptableObject.CreateInstance<TileSet>();
+        tiles.AddTile(Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero, 1f), 0);
+        tiles.ClearList();
+        Assert.True(tiles.RefreshSubsets(BoolLog.OFF)); // its subset entry dropped
+        Assert.False(tiles.RefreshSubsets(BoolLog.OFF));
+
+        TileStack stack = ScriptableObject.CreateInstance<TileStack>();
+        stack.InitializeStack(tiles, 4, 4, 4);
+        stack.AddSubmap("Walls");
+        stack.MoveSubmap(1, TileStack.MoveDirection.HIGHER);
+        stack.MoveSubmap(0, TileStack.MoveDirection.HIGHER);
+        stack.MoveSubmap(2, TileStack.MoveDirection.LOWER);
+        Assert.Equal(new[] { "Walls", "Layer 1", "Roles" }, stack.submapArray.Select(map => map.name));
+    }
+
+    [Fact]
+    public void TilesAtTheViewsEdgeTakeTheirTintAndAReusedSpriteShows()
+    {
+        if (typeof(ContainerCache).GetField("s_containerPool", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
+            ContainerCache.ContainerPool.Initialize(4, 4);
+        if (typeof(SpriteCache).GetField("s_spritePool", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
+            SpriteCache.SpritePool.Initialize(32, 32);
+        // as MapModel.SetLineOfSight on the map camera's view: the last column and row of the map are in it
+        TileLayer layer = Layer(5, new[] { new GameObject("Camera").AddComponent<Camera>() });
+        layer.Initialize();
+        layer.SetTint(4, 4, Color.gray);
+        Assert.Contains(Engine.liveObjects, go => go.GetComponent<SpriteRenderer>() != null && go.GetComponent<SpriteRenderer>().color == Color.gray);
+        layer.Release();
+
+        // a pooled sprite taken again and given the sprite it showed before
+        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero, 1f);
+        SpriteCache drop = SpriteCache.SpritePool.TakeFrom("Drop", null);
+        drop.sprite = sprite;
+        drop.Release();
+        SpriteCache again = SpriteCache.SpritePool.TakeFrom("Drop", null);
+        again.sprite = sprite;
+        Assert.True(again.gameObject.GetComponent<SpriteRenderer>().enabled);
+        again.Release();
     }
 }

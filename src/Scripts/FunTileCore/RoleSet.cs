@@ -26,7 +26,7 @@ namespace FunTileCore
         }
         public bool AddOrder(int order, uint id)
         {
-            if (id < m_orders.Count && order >= 0 && order <= m_orders.Count)
+            if (RoleExists(id) && order >= 0 && order <= m_orders.Count)
             {
                 if (order >= 0 && order <= m_orders.Count)
                 {
@@ -123,10 +123,11 @@ namespace FunTileCore
         public void ClearList()
         {
             m_roles.Clear();
+            m_orders.Clear();
         }
         public Sprite GetSprite(uint id)
         {
-            if (id < m_roles.Count)
+            if (RoleExists(id))
             {
                 return m_roles[(int)id].sprite;
             }
@@ -142,7 +143,7 @@ namespace FunTileCore
                 if (!found[id])
                 {
                     found[id] = true;
-                    if (m_roles[(int)id].sprite == null)
+                    if (m_roles[(int)id] == null)
                     {
                         if (log == BoolLog.ON)
                         {

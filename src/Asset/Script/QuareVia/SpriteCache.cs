@@ -172,6 +172,7 @@ namespace QuareVia {
                 return;
             } else {
                 m_spriteRenderer.enabled = false;
+                m_spriteRenderer.sprite = null;
                 m_spriteInit = false;
 
                 base.Uninitialize();

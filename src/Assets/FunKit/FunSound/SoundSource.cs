@@ -32,7 +32,7 @@ namespace FunSound
 			}
 		}
 
-		void Startup()
+		void Start()
 		{
 			SetupSource();
 		}
@@ -97,7 +97,7 @@ namespace FunSound
 			{
 				if (sound != null &&
 				    sound.m_clip == m_source.clip &&
-				    sound.m_volume == m_source.volume &&
+				    sound.m_volume * volumeScale == m_source.volume &&
 				    sound.varyPitch == m_source.pitch &&
 				    sound.m_loop == m_source.loop)
 				{

@@ -127,7 +127,7 @@ namespace FunTileCore
             public static ushort SetCell(uint tile, float rotation)
             {
                 float rot = (rotation < 0.0f) ? -TileData.ROTATION_STEP : TileData.ROTATION_STEP;
-                ushort stp = (ushort)((rotation + (rot * 0.5f)) / TileData.ROTATION_STEP);   //round to closest step
+                ushort stp = (ushort)(int)((rotation + (rot * 0.5f)) / TileData.ROTATION_STEP);   //round to closest step
                 return (ushort)((stp << TileData.ROTATION_SHIFT) + (tile & TileData.TILE_NUMBER_MASK));
             }
 
@@ -139,7 +139,7 @@ namespace FunTileCore
             public static ushort SetRotation(ushort bits, float rotation)
             {
                 float rot = (rotation < 0.0f) ? -TileData.ROTATION_STEP : TileData.ROTATION_STEP;
-                ushort stp = (ushort)((rotation + (rot * 0.5f)) / TileData.ROTATION_STEP);   //round to closest step
+                ushort stp = (ushort)(int)((rotation + (rot * 0.5f)) / TileData.ROTATION_STEP);   //round to closest step
                 return (ushort)((stp << TileData.ROTATION_SHIFT) + (bits & TileData.TILE_NUMBER_MASK));
             }
         }
@@ -483,7 +483,8 @@ namespace FunTileCore
             if (srcRect.width > 0 && srcRect.height > 0)
             {
                 QuareVia.IntRect dstRect = new QuareVia.IntRect(0, 0, cellWidth, cellHeight);
-                QuareVia.IntRect rotRect = new QuareVia.IntRect(px, py, srcRect.width, srcRect.height);
+                bool quarter = rotate == Rotation.ANGLE_90 || rotate == Rotation.ANGLE_270;
+                QuareVia.IntRect rotRect = new QuareVia.IntRect(px, py, quarter ? srcRect.height : srcRect.width, quarter ? srcRect.width : srcRect.height);
                 if (dstRect.Contains(rotRect, QuareVia.IntRect.Inverse.FALSE) == false)
                 {
                     return false;
@@ -498,9 +499,9 @@ namespace FunTileCore
                 if (rotate == Rotation.ANGLE_90)
                 {
                     rotZ = 90.0f;
-                    dIdx = px + srcRect.width - 1 + (py * cellWidth);
+                    dIdx = px + srcRect.height - 1 + (py * cellWidth);
                     colStp = cellWidth;
-                    rowStp = -(1 + (srcRect.height * cellWidth));
+                    rowStp = -(1 + (srcRect.width * cellWidth));
                 }
                 else if (rotate == Rotation.ANGLE_180)
                 {
@@ -512,9 +513,9 @@ namespace FunTileCore
                 else if (rotate == Rotation.ANGLE_270)
                 {
                     rotZ = 270.0f;
-                    dIdx = px + ((py + srcRect.height - 1) * cellWidth);
+                    dIdx = px + ((py + srcRect.width - 1) * cellWidth);
                     colStp = -cellWidth;
-                    rowStp = 1 + (srcRect.height * cellWidth);
+                    rowStp = 1 + (srcRect.width * cellWidth);
                 }
                 else
                 {

@@ -315,7 +315,11 @@ namespace FunTileCore
                     for (int i = subs.tileCount - 1; i >= 0; i--)
                     {
                         int tile = subs.GetTile(i);
-                        if (visited[tile] == false)
+                        if (tile >= visited.Length)   //past the tiles
+                        {
+                            save |= subs.RemoveAt(i);
+                        }
+                        else if (visited[tile] == false)
                         {
                             visited[tile] = true;
                             if (m_tiles[tile].sprite == null)

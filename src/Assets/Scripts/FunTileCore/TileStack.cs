@@ -162,12 +162,12 @@ public class TileStack : ScriptableObject {
     if(submapCount < 2) {
       return false; // Ignore
     }
-    if(direction == MoveDirection.LOWER && depth > 0) {
+    if(direction == MoveDirection.LOWER && depth > 0 && depth < (submapCount - 1)) {
       TileMap map = m_submaps[depth];
       m_submaps[depth] = m_submaps[depth - 1];
       m_submaps[depth - 1] = map;
     }
-    else if(direction == MoveDirection.HIGHER && depth < (submapCount - 1)) {
+    else if(direction == MoveDirection.HIGHER && depth < (submapCount - 2)) {
       TileMap map = m_submaps[depth];
       m_submaps[depth] = m_submaps[depth + 1];
       m_submaps[depth + 1] = map;

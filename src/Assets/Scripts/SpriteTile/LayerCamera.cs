@@ -379,8 +379,8 @@ namespace SpriteTile
 		
 		private bool GetSpritePos(int x, int y, out Int2 spritePos)
 		{
-			if(x >= m_clampLowerLeft.x && x < m_clampUpperRight.x &&
-				y >= m_clampLowerLeft.y && y < m_clampUpperRight.y)
+			if(x >= m_clampLowerLeft.x && x <= m_clampUpperRight.x &&
+				y >= m_clampLowerLeft.y && y <= m_clampUpperRight.y)
 			{
 				spritePos.x = x % m_viewSize.x;
 				spritePos.y = y % m_viewSize.y;

@@ -132,7 +132,7 @@ namespace QuareVia
 
 		void OnDestroy()
 		{
-			if (targetValid)
+			if (targetValid || s_inputs.Contains(this))
 			{
 				int index = s_inputs.IndexOf(this);
 

@@ -227,7 +227,7 @@ namespace QuareVia
 						m_magnitude = 1.0f;
 					}
 
-					m_log = 1.0f - Mathf.Log10((1.0f - m_magnitude) * 10.0f);
+					m_log = 1.0f - Mathf.Log10((1.0f - m_magnitude) * 9.0f + 1.0f);
 					m_angle = Mathf.Atan2(touchToCenter.y, touchToCenter.x) * Mathf.Rad2Deg;
 				}
 				else

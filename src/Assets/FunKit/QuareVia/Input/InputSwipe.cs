@@ -163,6 +163,7 @@ namespace QuareVia
 							{
 								m_swiped = true;
 								m_swipeAngle = Mathf.Atan2(swipe.y, swipe.x) * Mathf.Rad2Deg;
+								TriggerDone(m_audioSwipe);
 							}
 							else if (!clicksDisabled) // THIS IS FINE - but highlight on debug builds
 							{
