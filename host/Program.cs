@@ -154,7 +154,7 @@ public static class Program
         int at = name.IndexOf('@');
         if (at > 0)
         {
-            if (!int.TryParse(name.Substring(at + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out pick))
+            if (!int.TryParse(name.Substring(at + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out pick) || pick < 1)
             {
                 Console.WriteLine("not a number: " + name.Substring(at + 1));
                 return;

@@ -9,8 +9,9 @@ public class StartTests
     [Fact]
     public void StartReachesTheTitleWithNoErrorLogged()
     {
-        string output = new Play().Run("ButtonSkip", "look");
+        string output = new Play().Run("ButtonSkip", "OnSlotButton@0 0", "look");
         Play.NoError(output);
+        Assert.Contains("not a number: 0", output);
         Assert.Contains("scene Title", output);
         Assert.Contains("Slot0: Empty", output);
     }

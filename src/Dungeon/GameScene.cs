@@ -1320,9 +1320,12 @@ namespace Dungeon
             Thing.DestroyThings();
 
             // Clean up level.
-            tileManager.UnloadLevel();
-            GameObject.DestroyImmediate(tileManager.gameObject);
-            tileManager = null;
+            if (tileManager != null)
+            {
+                tileManager.UnloadLevel();
+                GameObject.DestroyImmediate(tileManager.gameObject);
+                tileManager = null;
+            }
 
             // Clear arena options.
             ClearArena();

@@ -218,13 +218,13 @@ namespace Dungeon
       if (m_gameSave != null && m_gameSave.player != null)
       {
         PlayerSave save = m_gameSave.player;
-        m_experienceText.text = save.experience.ToString("#,#");
+        m_experienceText.text = save.experience.ToString("#,0");
       }
       else
         m_experienceText.text = "---";
 
       if (m_treasureSave != null)
-        m_goldText.text = m_treasureSave.gold.ToString("#,#");
+        m_goldText.text = m_treasureSave.gold.ToString("#,0");
       else
         m_goldText.text = "---";
     }

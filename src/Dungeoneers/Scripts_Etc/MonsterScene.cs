@@ -127,6 +127,7 @@ namespace Dungeon
 			screenShot.Apply();
 
 			UM_ShareUtility.ShareMedia("Dungeoneers Academy", "Look what I found deep underground!", screenShot);
+			Destroy(screenShot);
 			
 			m_shareButton.gameObject.SetActive(true);
 		}
@@ -251,6 +252,9 @@ namespace Dungeon
 					m_monsterInstance.Release();
 					m_monsterInstance = null;
 				}
+				
+				if(monster == null)
+					return;
 				
 				m_monsterEntry = monster;
 				m_monsterInstance = m_monsterEntry.template.Instantiate(m_monsterEntry, null);

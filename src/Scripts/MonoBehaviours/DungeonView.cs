@@ -71,7 +71,7 @@ namespace Dungeon {
 			}
 			ColorBlock colors = m_input.uiButton.colors;
 			if (m_stars >= 0) {
-				m_dungeon.sprite = Master.instance.GetDungeonClosedSprite (m_selectData.arena.levelMin);
+				m_dungeon.sprite = Master.instance.GetDungeonOpenSprite (m_selectData.arena.levelMin);
 				colors.normalColor = Color.white;
 				colors.highlightedColor = Color.white;
 			} else {

@@ -62,6 +62,9 @@ namespace Dungeon {
 			ShowEditorView (true);
 			for (int ii = m_neighbors.Count - 1; ii >= 0; ii--) {
 				JunctionModel neighbor = m_neighbors [ii];
+				if (neighbor == null) {
+					continue;
+				}
 				if (neighbor != this) {
 					Color color = neighbor.DebugHasLink (this) ? Color.green : Color.red;
 					Debug.DrawLine (transform.position, neighbor.transform.position, color);

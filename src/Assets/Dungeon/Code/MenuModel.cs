@@ -174,7 +174,7 @@ namespace Dungeon
                 {
                     SlotDisplay display = m_bestAction.GetActionDisplay(m_player.level);
                     m_actionModel.SetIcon(display.icon, display.material, Master.instance.uiMaterial, display.aspect, display.fill);
-                    m_actionModel.Refresh(BoolActive.ACTIVE, m_target.targetColor, Color.white, string.Empty);
+                    m_actionModel.Refresh(BoolActive.ACTIVE, m_target != null ? m_target.targetColor : m_backSelf, Color.white, string.Empty);
                 }
                 else
                 {
@@ -341,7 +341,7 @@ namespace Dungeon
 
         private void SwapRect(RectTransform rect)
         {
-            rect.pivot = new Vector2(rect.pivot.y, rect.pivot.x);
+            rect.pivot = new Vector2(1.0f - rect.pivot.x, rect.pivot.y);
             float anchor = rect.anchorMin.x;
             rect.anchorMin = new Vector2(1.0f - rect.anchorMax.x, rect.anchorMin.y);
             rect.anchorMax = new Vector2(1.0f - anchor, rect.anchorMax.y);

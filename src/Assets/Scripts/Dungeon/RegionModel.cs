@@ -156,7 +156,7 @@ namespace Dungeon
 			{
 				JunctionModel junction = FindJunction(regionData);
 				PathList path = null;
-				if(junctionName != null)
+				if(junction != null)
 				{
 					path = FindPathTo(junction);
 				}

@@ -49,7 +49,7 @@ namespace Dungeon {
           m_region = RegionScene.data;
         }
       } else {
-        Debug.LogError("Mission popup region missing: " + t_player.vocation);
+        Debug.LogError("Mission popup region missing: " + (t_player != null ? t_player.vocation : "null"));
       }
 
       return m_vocation != null && m_region != null && base.TabInitialize(tabBar);

@@ -55,6 +55,7 @@ namespace Dungeon
 			screenShot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 			screenShot.Apply();
 			UM_ShareUtility.ShareMedia("Dungeoneers Academy", "Check out this hero in the making!", screenShot);
+			Destroy(screenShot);
 			m_shareButton.gameObject.SetActive(true);
 		}
 

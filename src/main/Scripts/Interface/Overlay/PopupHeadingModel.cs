@@ -40,6 +40,7 @@ namespace QuareVia
 				return;
 			}
 
+			gameObject.SetActive(true);
 			m_headingText.text = heading;
 			m_exitHandler = exitHandler;
 			m_exitButton.targetInteractable = active;
