@@ -37,6 +37,7 @@ namespace Dungeon.Tests
             Assert.Equal(4, tune.GetTrait(TraitInfo.Kind.COMBAT));
             Assert.Equal(2, fighter.GetLevelFromExperience(15999, tune, ref skills));
             Assert.Equal(Character.MAXIMUM_LEVEL, fighter.GetLevelFromExperience(int.MaxValue, tune, ref skills));
+            Assert.Equal(120, tune.GetTrait(TraitInfo.Kind.HEALTH)); // the last level's tunes too
         }
     }
 }

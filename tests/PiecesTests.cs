@@ -46,7 +46,7 @@ namespace DungeonTests
         }
 
         [Fact]
-        public void AttackWithoutAnimationResolvesAtOnce()
+        public void AttackWithoutAnimationResolvesAtOnceAndAStepPassesItsHalfwayOnce()
         {
             GameObject master = new GameObject("Master");
             GameObject source = new GameObject("Source");
@@ -68,6 +68,10 @@ namespace DungeonTests
                 Assert.Equal(Piece.Action.ACTION_LOUD, attacker.HandleAssaultAction(target, swing));
                 Assert.Equal(4, target.hitPoints);
                 Assert.Equal(2, swing.completed);
+
+                attacker.Walk(Int2.RIGHT);
+                Assert.Equal(1, attacker.halfMoves);
+                Assert.Equal(Int2.RIGHT, attacker.mapPosition);
             }
             finally
             {
@@ -104,6 +108,7 @@ namespace DungeonTests
             private Attributes m_attributes = new Attributes();
 
             public GameObject model;
+            public int halfMoves;
 
             public static Fighter Place(string name, int combat)
             {
@@ -122,6 +127,16 @@ namespace DungeonTests
             public override int level { get { return 1; } }
             public override void ChangeFace(Int2 dir) { }
             public override Attributes GetAttributes() { return new Attributes(m_attributes); }
+            protected override void HalfMove(Int2 startPos, Int2 endPos) { halfMoves++; }
+
+            // as Character.Update: frames of the move until it ends (its speed takes six)
+            public void Walk(Int2 dir)
+            {
+                m_moveDir = dir;
+                m_attributes.TuneTrait(TraitInfo.Kind.SPEED, 10);
+                float overTime = 0f;
+                while (isMoving && DoMove(ref overTime)) { }
+            }
         }
 
         private class Swing : AssaultInterface

@@ -326,6 +326,7 @@ namespace Dungeon
 					CashOutPlunder(plunder);
 					RemoveReadyPlunder(plunder);
 					collection.RemoveAt(i);
+					CalculateTraitTunes();
 					m_player.SetBipedSkin();
 					return true;
 				}
@@ -378,6 +379,7 @@ namespace Dungeon
 					else Debug.LogError("Could not create default item: " + slotData.defaultItem.name);
 				}
 
+				CalculateTraitTunes();
 				m_player.SetBipedSkin();
 			}
 		}
@@ -447,7 +449,7 @@ namespace Dungeon
 			}
 
 			plunders.Add(plunder);
-			return (packed > Inventory.SLOT_MAXIMUM) ? Acquire.PACK_OVER : Acquire.PACK;
+			return (packed >= Inventory.SLOT_MAXIMUM) ? Acquire.PACK_OVER : Acquire.PACK;
 		}
 
 		private FunSound.SoundClip GetGameSound(Master.Sounds sound) { if(Master.instance != null) return Master.instance.GetSound(sound); return null; }

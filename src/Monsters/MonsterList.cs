@@ -60,6 +60,7 @@ namespace Dungeon
 					{
 						Debug.LogError("Monster exceeds highest level experience: " + entry.template.name);
 						level = m_levels.Count - 1;
+						entry.SetLevel(level);
 					}
 					s_allMonsters.Add(tuning, entry);
 					s_listMonsters.Add(entry);
@@ -115,7 +116,7 @@ namespace Dungeon
 			for (int i = 0; i < m_encounters.Count; i++)
 			{
 				EncounterData encounter = m_encounters[i];
-				if (encounter.level >= 0 && encounter.level <= experiencePrior)
+				if (encounter.level >= 0 && encounter.level < m_levels.Count)
 				{
 					List<EncounterData> levelEncounters;
 					if (!s_levelEncounters.ContainsKey(encounter.level))

@@ -396,7 +396,7 @@ namespace Dungeon
 
                     if (!noMove && closeRangedDamage > 0)
                     {
-                        chaseFromAttackChance = (closeRangedDamage * 75 / bestDamage - 50) * m_moveChance / 100;
+                        chaseFromAttackChance = (closeRangedDamage * 75 / Mathf.Max(bestDamage, 1) - 50) * m_moveChance / 100;
                     }
 
                     int chaseRoll = UnityEngine.Random.Range(0, 100);

@@ -851,12 +851,12 @@ namespace Dungeon
             {
                 Debug.LogError("VocationData level count does not match player maximum + 1: " + m_levels.Count);
             }
-            for (; level < Character.MAXIMUM_LEVEL && level < m_levels.Count; level++)
+            for (; level <= Character.MAXIMUM_LEVEL && level < m_levels.Count; level++)
             {
                 m_levels[level].TuneAttributes(tune);
                 m_levels[level].AddEquipment(equipment);
                 int nextExperience;
-                if (experience < GetExperienceFromLevel(level + 1, out nextExperience))
+                if (level == Character.MAXIMUM_LEVEL || experience < GetExperienceFromLevel(level + 1, out nextExperience))
                 {
                     break;
                 }

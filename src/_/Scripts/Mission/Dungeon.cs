@@ -60,9 +60,9 @@ namespace Dungeon
             int levelY = 0;
             Random.InitState(System.BitConverter.ToInt32(System.BitConverter.GetBytes(Time.realtimeSinceStartup), 0));
 
-            RandomDungeon(levelStack, ref levelY, m_levelData.startStack, s_startBlockList, 1, false);
-            RandomDungeon(levelStack, ref levelY, m_levelData.lineStack, s_lineBlockList, dungeonLength - 2, true);
-            RandomDungeon(levelStack, ref levelY, m_levelData.endStack, s_endBlockList, 1, false);
+            RandomDungeon(levelStack, ref levelY, m_levelData.startStack, m_startBlockList, 1, false);
+            RandomDungeon(levelStack, ref levelY, m_levelData.lineStack, m_lineBlockList, dungeonLength - 2, true);
+            RandomDungeon(levelStack, ref levelY, m_levelData.endStack, m_endBlockList, 1, false);
 
             int lineCount = 0;
             tileManager.InitializeLevel(levelStack, 1.0f, new Camera[] { camera }, 2, lineCount);
@@ -166,9 +166,9 @@ namespace Dungeon
             }
         }
 
-        private static List<int> s_startBlockList = new List<int>();
-        private static List<int> s_lineBlockList = new List<int>();
-        private static List<int> s_endBlockList = new List<int>();
+        private List<int> m_startBlockList = new List<int>();
+        private List<int> m_lineBlockList = new List<int>();
+        private List<int> m_endBlockList = new List<int>();
 
         private void RandomDungeon(TileStack levelStack, ref int levelY,
             TileStack blockStack, List<int> blockList, int blockCount, bool rotate)

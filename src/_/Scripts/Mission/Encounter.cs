@@ -94,7 +94,7 @@ namespace Dungeon
             if (m_minimum < 0 || m_maximum < 1 || m_maximum < m_minimum)
             {
                 //should validate ahead of time
-                Debug.LogError("Horde random range invalid: " + m_denizen.name);
+                Debug.LogError("Horde random range invalid: " + (m_denizen != null ? m_denizen.name : "null"));
                 return;
             }
 

@@ -63,6 +63,7 @@ namespace Dungeon {
 		private string SubstituteTokens(string text, Plunder plunder, MissionItem.Color color) {
 			text = SubstituteSpeciesAndRegion(text, "captor", color);
 			text = SubstituteName(text, m_npcName, m_npcSpecies, color);
+			text = SubstitutePlunder(text, plunder, color);
 			return text;
 		}
 	}

@@ -281,7 +281,7 @@ namespace Dungeon {
 			bool oldHalf = m_moveTime < 0.5f;
 			m_moveTime += Time.deltaTime * moveSpeed;
 			this.container.position = Vector3.Lerp(m_moveStartPos, m_moveEndPos, m_moveTime);
-			if (!oldHalf && m_moveTime >= 0.5f)
+			if (oldHalf && m_moveTime >= 0.5f)
 				HalfMove(m_mapPos, this.targetPosition);
 			if (m_moveTime >= 1.0f) {
 				m_mapPos = this.targetPosition;

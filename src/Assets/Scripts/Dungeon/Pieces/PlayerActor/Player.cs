@@ -149,11 +149,11 @@ namespace Dungeon
                 DestroyImmediate(m_bipedModel.gameObject);
                 m_bipedModel = null;
             }
-            while (m_pauseEffects.Count > 0)
+            if (m_pauseEffects.Count > 0) // only the first is a created instance, the rest are queued prefabs
             {
                 EffectAnim effect = m_pauseEffects[0];
                 EffectAnim.Release(ref effect);
-                m_pauseEffects.RemoveAt(0);
+                m_pauseEffects.Clear();
             }
 
             Master.instance.DestroySource(ref m_levelUpSource);
