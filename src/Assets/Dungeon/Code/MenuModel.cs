@@ -341,7 +341,7 @@ namespace Dungeon
 
         private void SwapRect(RectTransform rect)
         {
-            rect.pivot = new Vector2(1.0f - rect.pivot.x, rect.pivot.y);
+            rect.pivot = new Vector2(rect.pivot.y, rect.pivot.x);
             float anchor = rect.anchorMin.x;
             rect.anchorMin = new Vector2(1.0f - rect.anchorMax.x, rect.anchorMin.y);
             rect.anchorMax = new Vector2(1.0f - anchor, rect.anchorMax.y);
