@@ -135,7 +135,7 @@ namespace DungeonTests
                 m_moveDir = dir;
                 m_attributes.TuneTrait(TraitInfo.Kind.SPEED, 10);
                 float overTime = 0f;
-                while (isMoving && DoMove(ref overTime)) { }
+                while (DoMove(ref overTime)) { }
             }
         }
 

@@ -851,7 +851,7 @@ namespace Dungeon
             {
                 Debug.LogError("VocationData level count does not match player maximum + 1: " + m_levels.Count);
             }
-            for (; level <= Character.MAXIMUM_LEVEL && level < m_levels.Count; level++)
+            for (; level < m_levels.Count; level++)
             {
                 m_levels[level].TuneAttributes(tune);
                 m_levels[level].AddEquipment(equipment);
