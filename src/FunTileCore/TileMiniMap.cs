@@ -41,8 +41,8 @@ namespace FunTileCore
             {
                 m_texture.SetPixel(x, y, color);
                 int idx = x >> 5;
-                uint ori = (uint)(1 << (x % 32));
-                m_visited[idx + (y * m_uintWidth)] |= ori;
+                uint bit = (uint)(1 << (x % 32));
+                m_visited[idx + (y * m_uintWidth)] |= bit;
             }
         }
 
@@ -56,8 +56,8 @@ namespace FunTileCore
             if (x >= 0 && x < m_width && y >= 0 && y < m_height)
             {
                 int idx = x >> 5;
-                uint ori = (uint)(1 << (x % 32));
-                return (m_visited[idx + (y * m_uintWidth)] & ori) != 0;
+                uint bit = (uint)(1 << (x % 32));
+                return (m_visited[idx + (y * m_uintWidth)] & bit) != 0;
             }
             return false;
         }

@@ -134,17 +134,17 @@ namespace SpriteTile
 					if (++i < 0) { continue; }
 					if (i >= dest.mapSize.x) { break; }
 
-					int hisIndex = x + y * mapSize.x;
-					int myIndex = i + j * dest.mapSize.x;
-					if (skipEmpties && data[hisIndex].tile < 0) { continue; }
+					int sourceIndex = x + y * mapSize.x;
+					int destIndex = i + j * dest.mapSize.x;
+					if (skipEmpties && data[sourceIndex].tile < 0) { continue; }
 
 					if (!delete)
 					{
-						dest.data[myIndex] = data[hisIndex];
+						dest.data[destIndex] = data[sourceIndex];
 					}
 					else
 					{
-						dest.data[myIndex].Set(-1, 0f);
+						dest.data[destIndex].Set(-1, 0f);
 					}
 				}
 			}
