@@ -36,8 +36,8 @@ namespace FunTileCore
                 {
                     texture = sprite.texture;
 
-                    float textureW = (float)texture.width;
-                    float textureH = (float)texture.height;
+                    float textureW = texture.width;
+                    float textureH = texture.height;
                     float uvSizeW = (textureW < textureH) ? (textureW / textureH) : 1.0f;
                     float uvSizeH = (textureH < textureW) ? (textureH / textureW) : 1.0f;
                     uvSizeW *= spriteScale;
@@ -599,14 +599,14 @@ namespace FunTileCore
                     //set rest of row empty
                     for (int x = minW; x < newWidth; x++)
                     {
-                        newMap[x + dstX] = 0x7ff;   //TileData.TILE_EMPTY
+                        newMap[x + dstX] = (ushort)TileData.TILE_EMPTY;
                     }
                 }
                 else  //set rows empty
                 {
                     for (int x = 0; x < newWidth; x++)
                     {
-                        newMap[x + dstX] = 0x7ff;   //TileData.TILE_EMPTY
+                        newMap[x + dstX] = (ushort)TileData.TILE_EMPTY;
                     }
                 }
                 srcX += m_width;

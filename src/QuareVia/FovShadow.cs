@@ -64,8 +64,8 @@ namespace QuareVia
                     position.x = m_centerPos.x + dx * xx + -distance * xy;
                     position.y = m_centerPos.y + dx * yx + -distance * yy;
 
-                    float leftSlope = ((float)dx - 0.5f) / ((float)-distance + 0.5f);
-                    float rightSlope = ((float)dx + 0.5f) / ((float)-distance - 0.5f);
+                    float leftSlope = (dx - 0.5f) / (-distance + 0.5f);
+                    float rightSlope = (dx + 0.5f) / (-distance - 0.5f);
 
                     if (start < rightSlope)
                     {
