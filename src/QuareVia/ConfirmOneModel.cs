@@ -42,7 +42,7 @@ namespace QuareVia
 			// Check for confirmation override
 			if (!string.IsNullOrEmpty(m_confirmKey) && handlerOne != null)
 			{
-				m_confirm = PlayerPrefs.GetInt(m_confirmKey, CONFIRM_DEFAULT) == 0 ? false : true;
+				m_confirm = PlayerPrefs.GetInt(m_confirmKey, CONFIRM_DEFAULT) != 0;
 				m_confirmToggle.Initialize(m_confirm, HandleConfirmToggle);
 				m_confirmText.text = !string.IsNullOrEmpty(confirmText) ? confirmText : "Enable this confirmation";
 				m_confirmText.color = Color.white;

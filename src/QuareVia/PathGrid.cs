@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using UnityEngine;
 
 namespace QuareVia
@@ -196,7 +195,6 @@ namespace QuareVia
             cell.Unlink();
         }
 
-        [StructLayout(LayoutKind.Sequential, Size = 1)]
         public struct PathMove
         {
             public Direction direction { get; private set; }
