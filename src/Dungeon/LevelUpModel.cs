@@ -27,7 +27,7 @@ namespace Dungeon {
                 m_skillIcon.enabled = false;
                 m_skillReady.enabled = false;
             }
-			m_maxLevel.enabled = player.level >= 10;
+			m_maxLevel.enabled = player.level >= Player.PLAYER_LEVEL_MAX;
 			DoOpen ();
 		}
 	}

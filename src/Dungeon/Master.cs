@@ -495,7 +495,7 @@ namespace Dungeon {
         }
 
         public void FadeVolume(Mixer key, float volume, float delay) {
-            float gain = volume > 0.0f ? Mathf.Log10(volume * MOVE_SPEED_DEFAULT) : 0.0f;
+            float gain = volume > 0.0f ? Mathf.Log10(volume * 10.0f) : 0.0f;
             float mute = gain * 85.0f - 80.0f;
 
             switch(key) {

@@ -104,7 +104,7 @@ namespace Dungeon {
     private void RefreshMissions() {
       m_missions = MissionList.GetMissions(m_region);
 
-      m_newButton.targetInteractable = (m_missions.Count < 4);
+      m_newButton.targetInteractable = (m_missions.Count < MissionList.REGION_MAX);
 
       m_missions.Sort(
         delegate(MissionItem itemA, MissionItem itemB) {

@@ -380,7 +380,7 @@ namespace Dungeon
                 if (tooMany)
                 {
                     warningTitle = "Too Many Items!";
-                    warningText = "You have more than " + 8 + " of at least one item type. You must sell extras at the store.";
+                    warningText = "You have more than " + Inventory.SLOT_MAXIMUM + " of at least one item type. You must sell extras at the store.";
 
                     warningHandler = null;
                     warningClose = PopupModel.Close.NO;
@@ -483,7 +483,7 @@ namespace Dungeon
                         {
                             if (typeCounts.ContainsKey(slot))
                             {
-                                if (++typeCounts[slot] > 8)
+                                if (++typeCounts[slot] > Inventory.SLOT_MAXIMUM)
                                 {
                                     warnTooMany = result = true;
                                 }

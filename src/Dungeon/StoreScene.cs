@@ -155,9 +155,9 @@ namespace Dungeon
                 {
                     SlotListInterface slotList = listItem as SlotListInterface;
 
-                    if (GetSlotCheckCount(slotList.slot) > 8)
+                    if (GetSlotCheckCount(slotList.slot) > Inventory.SLOT_MAXIMUM)
                     {
-                        m_confirmPopup.Open("Too Many Items!", "You have more than " + 8 + " of at least one item type. You must sell extras before exiting the store.", ToManyItemsCancelled, Color.green, "Continue", PopupModel.Close.YES, ToManyItemsCancelled, PopupModel.Close.YES);
+                        m_confirmPopup.Open("Too Many Items!", "You have more than " + Inventory.SLOT_MAXIMUM + " of at least one item type. You must sell extras before exiting the store.", ToManyItemsCancelled, Color.green, "Continue", PopupModel.Close.YES, ToManyItemsCancelled, PopupModel.Close.YES);
                         return false;
                     }
                 }
@@ -608,7 +608,7 @@ namespace Dungeon
 
             if (slotObj != null && m_slotSelected != null)
             {
-                if (GetSlotCheckCount(slotObj.slot) >= 8)
+                if (GetSlotCheckCount(slotObj.slot) >= Inventory.SLOT_MAXIMUM)
                 {
                     m_confirmPopup.Open("No Room", "You have the maximum of these items. You must sell one to buy another.", PopupCancelled, Color.green, "Continue", PopupModel.Close.YES, PopupExit, PopupModel.Close.YES);
                 }
