@@ -14,12 +14,12 @@ namespace Dungeon {
 
 		public void Open (Player player)
 		{
-            PlunderData factory;
-			m_details.text = player.vocationData.GetLevelAdjustments (player.level, out factory);
+            PlunderData skillData;
+			m_details.text = player.vocationData.GetLevelAdjustments (player.level, out skillData);
 			InitializePopup ("Level " + player.level, null, Close.YES);
-            if (factory != null) {
-                m_skillName.text = factory.GetDisplayName (null);
-                m_skillIcon.sprite = factory.uiSprite;
+            if (skillData != null) {
+                m_skillName.text = skillData.GetDisplayName (null);
+                m_skillIcon.sprite = skillData.uiSprite;
                 m_skillIcon.enabled = true;
                 m_skillReady.enabled = true;
             } else {

@@ -1467,7 +1467,7 @@ namespace Dungeon {
                 int stratsCount = 0;
                 int ophurnCount = 0;
                 int bohumCount = 0;
-                int halimCount = 0;
+                int haturimCount = 0;
 
                 foreach(PlunderSave plunderSave in gameSave.player.plunders) {
                     Plunder plunder = Plunder.GetBySave(plunderSave);
@@ -1480,7 +1480,7 @@ namespace Dungeon {
                         else if(plunder.name.StartsWith("BohumGem"))
                             ++bohumCount;
                         else if(plunder.name.StartsWith("HaturimGem"))
-                            ++halimCount;
+                            ++haturimCount;
                         else
                             Debug.LogWarning("Game services update QuestItem unexpected: " + plunder.name);
                     }
@@ -1495,7 +1495,7 @@ namespace Dungeon {
                 if(bohumCount >= 4)
                     Singleton<UM_GameServiceManager>.Instance.UnlockAchievement("gems_bohum");
 
-                if(halimCount >= 4)
+                if(haturimCount >= 4)
                     Singleton<UM_GameServiceManager>.Instance.UnlockAchievement("gems_haturim");
             }
             else

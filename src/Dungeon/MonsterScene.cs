@@ -205,7 +205,7 @@ namespace Dungeon
 			}
 			else
 			{
-				item = (MonsterItemModel)GameObject.Instantiate(m_itemPrefab);
+				item = GameObject.Instantiate(m_itemPrefab);
 				item.Initialize(m_itemContainer, (float)index * -m_nextItemY);
 				
 				m_monsterItems.Add(item);

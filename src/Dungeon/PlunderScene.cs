@@ -104,7 +104,7 @@ namespace Dungeon
 				
 				if(slotList != null)
 				{
-					SlotListModel item = (SlotListModel)GameObject.Instantiate(m_listPrefab);
+					SlotListModel item = GameObject.Instantiate(m_listPrefab);
 					
 					item.Initialize(m_listContainer, (float)index * -m_nextListY);
 					m_listItems.Add(item);
@@ -235,7 +235,7 @@ namespace Dungeon
 			}
 			else
 			{
-				item = (SlotItemModel)GameObject.Instantiate(m_itemPrefab);
+				item = GameObject.Instantiate(m_itemPrefab);
 				item.Initialize(null, m_itemContainer, (float)index * -m_nextItemY);
 				
 				m_slotItems.Add(item);

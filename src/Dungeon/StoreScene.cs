@@ -302,11 +302,11 @@ namespace Dungeon
 
             if (list == m_refillList)
             {
-                List<RefillList.Entry> list2 = m_refillList.refills;
+                List<RefillList.Entry> refills = m_refillList.refills;
 
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < refills.Count; i++)
                 {
-                    RefillList.Entry entry = list2[i];
+                    RefillList.Entry entry = refills[i];
                     SlotItemModel itemModel = GetSlotItem(index);
                     Potion potion = entry.plunder as Potion;
 
@@ -330,11 +330,11 @@ namespace Dungeon
             }
             else if (list == m_repairList)
             {
-                List<RepairList.Entry> list2 = m_repairList.repairs;
+                List<RepairList.Entry> repairs = m_repairList.repairs;
 
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < repairs.Count; i++)
                 {
-                    RepairList.Entry repair = list2[i];
+                    RepairList.Entry repair = repairs[i];
                     SlotItemModel itemModel = GetSlotItem(index);
 
                     itemModel.RefreshRepair(m_player.inventory.treasure, repair, OnSlotSelect, OnSlotRepair);
@@ -350,11 +350,11 @@ namespace Dungeon
             }
             else if (list == m_sellList)
             {
-                List<SellList.Entry> list2 = m_sellList.items;
+                List<SellList.Entry> items = m_sellList.items;
 
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < items.Count; i++)
                 {
-                    SellList.Entry model = list2[i];
+                    SellList.Entry model = items[i];
                     SlotItemModel itemModel = GetSlotItem(index);
 
                     itemModel.RefreshSell(model.slot, i, OnSlotSelect, OnSlotSell);
@@ -373,14 +373,14 @@ namespace Dungeon
                 hasEquip = true;
 
                 SlotData data = SlotData.GetData(list.slot);
-                List<Plunder> list2 = m_player.inventory.GetSlotChoices(list.slot);
+                List<Plunder> plunders = m_player.inventory.GetSlotChoices(list.slot);
 
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < plunders.Count; i++)
                 {
-                    Plunder plunder = list2[i];
+                    Plunder plunder = plunders[i];
                     SlotItemModel itemModel = GetSlotItem(index);
 
-                    if (data == null || data.defaultItem == null || list2.Count > 1)
+                    if (data == null || data.defaultItem == null || plunders.Count > 1)
                     {
                         itemModel.RefreshSell(plunder.slotInterface, i, OnEquipSelect, OnSlotSell);
                     }
@@ -399,7 +399,7 @@ namespace Dungeon
                 }
 
                 // gold buy
-                List<SlotInterface> slots = list.GetListItems(list2);
+                List<SlotInterface> slots = list.GetListItems(plunders);
 
                 slots.Sort(delegate (SlotInterface slotA, SlotInterface slotB)
                 {
