@@ -194,4 +194,8 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame
     {
     }
+
+    public class AsyncOperation
+    {
+    }
 }

@@ -55,10 +55,6 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    public class AsyncOperation
-    {
-    }
-
     public class SceneManager
     {
         public static Scene GetActiveScene()
