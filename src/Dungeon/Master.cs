@@ -495,7 +495,7 @@ namespace Dungeon {
         }
 
         public void FadeVolume(Mixer key, float volume, float delay) {
-            float gain = volume > 0.0f ? Mathf.Log10(volume * MOVE_SPEED_DEFAULT) : 0.0f;
+            float gain = volume > 0.0f ? Mathf.Log10(volume * 10.0f) : 0.0f;
             float mute = gain * 85.0f - 80.0f;
 
             switch(key) {
@@ -1467,7 +1467,7 @@ namespace Dungeon {
                 int stratsCount = 0;
                 int ophurnCount = 0;
                 int bohumCount = 0;
-                int halimCount = 0;
+                int haturimCount = 0;
 
                 foreach(PlunderSave plunderSave in gameSave.player.plunders) {
                     Plunder plunder = Plunder.GetBySave(plunderSave);
@@ -1480,7 +1480,7 @@ namespace Dungeon {
                         else if(plunder.name.StartsWith("BohumGem"))
                             ++bohumCount;
                         else if(plunder.name.StartsWith("HaturimGem"))
-                            ++halimCount;
+                            ++haturimCount;
                         else
                             Debug.LogWarning("Game services update QuestItem unexpected: " + plunder.name);
                     }
@@ -1495,7 +1495,7 @@ namespace Dungeon {
                 if(bohumCount >= 4)
                     Singleton<UM_GameServiceManager>.Instance.UnlockAchievement("gems_bohum");
 
-                if(halimCount >= 4)
+                if(haturimCount >= 4)
                     Singleton<UM_GameServiceManager>.Instance.UnlockAchievement("gems_haturim");
             }
             else
