@@ -35,7 +35,7 @@ namespace Dungeon {
 		
 		MonsterInterface MonsterTemplate.Instantiate(MonsterEntry entry, MonsterName named) {
 			ArachnidModel model = m_species.InstantiateModel();
-			model.SetLayer("Small");
+			model.SetLayer(Monster.MONSTER_SMALL_LAYER);
 			ArachnidInstance instance = new ArachnidInstance(entry, named, this, model);
 			return instance;
 		}

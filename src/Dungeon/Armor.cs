@@ -21,7 +21,7 @@ namespace Dungeon
 
         public static void SetupFactory()
         {
-            s_resources = new PlunderResource<Armor, ArmorData>(Factory, "Dungeon/Plunders/Armors");
+            s_resources = new PlunderResource<Armor, ArmorData>(Factory, ArmorData.RESOURCE_FOLDER);
             Plunder.AddFactory(typeof(Armor), typeof(ArmorData), s_resources);
         }
 

@@ -24,7 +24,7 @@ namespace Dungeon
       m_entry = entry;
       m_data = data;
       m_model = data.biped.InstantiateModel();
-      m_model.SetLayer( "Medium" );
+      m_model.SetLayer( Monster.MONSTER_MEDIUM_LAYER );
       m_displayName = named == null ? m_data.template.displayName : named;
       m_description = m_data.template.description;
 

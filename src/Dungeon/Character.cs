@@ -277,7 +277,7 @@ namespace Dungeon {
 				return false;
 			
 			Attributes attr = this.GetAttributes();
-			float moveSpeed = attr.GetTrait(TraitInfo.Kind.SPEED) / 10.0f * 5.625f;
+			float moveSpeed = attr.GetTrait(TraitInfo.Kind.SPEED) / Master.MOVE_SPEED_DEFAULT * Master.MOVE_SPEED_SCALE;
 			bool oldHalf = m_moveTime < 0.5f;
 			m_moveTime += Time.deltaTime * moveSpeed;
 			this.container.position = Vector3.Lerp(m_moveStartPos, m_moveEndPos, m_moveTime);
@@ -447,13 +447,13 @@ namespace Dungeon {
 		private void SetMapCollider() {
 			ClearMapCollider();
 			m_colliderPos = targetPosition;
-			GameScene.tileManager.tileLayer.SetCollider(m_colliderPos, 12, true);
+			GameScene.tileManager.tileLayer.SetCollider(m_colliderPos, GameScene.PIECE_COLLIDER_DEPTH, true);
 			m_colliderSet = true;
 		}
 		
 		private void ClearMapCollider() {
 			if (m_colliderSet) {
-				GameScene.tileManager.tileLayer.SetCollider(m_colliderPos, 12, false);
+				GameScene.tileManager.tileLayer.SetCollider(m_colliderPos, GameScene.PIECE_COLLIDER_DEPTH, false);
 				m_colliderSet = false;
 			}
 		}

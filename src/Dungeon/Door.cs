@@ -204,7 +204,7 @@ namespace Dungeon
 						posL -= m_dir;
 						posR += m_dir;
 					}
-					GameScene.tileManager.tileLayer.SetColliderBlock(posL,posR,14,true);
+					GameScene.tileManager.tileLayer.SetColliderBlock(posL,posR,GameScene.DOOR_COLLIDER_DEPTH,true);
 				}
 
 				s_doors.Add(this);
@@ -228,7 +228,7 @@ namespace Dungeon
 						posL -= m_dir;
 						posR += m_dir;
 					}
-					GameScene.tileManager.tileLayer.SetColliderBlock(posL,posR,14,false);
+					GameScene.tileManager.tileLayer.SetColliderBlock(posL,posR,GameScene.DOOR_COLLIDER_DEPTH,false);
 				}
 
 				s_doors.Remove(this);
@@ -328,7 +328,7 @@ namespace Dungeon
 				GameScene.instance.miniMap.SetVisitedCell(posL.x,posL.y,GameScene.MINIMAP_FLOOR_COLOR);
 				GameScene.instance.miniMap.SetVisitedCell(posR.x,posR.y,GameScene.MINIMAP_FLOOR_COLOR);
 			}
-			GameScene.tileManager.tileLayer.SetColliderBlock(posL,posR,14,false);
+			GameScene.tileManager.tileLayer.SetColliderBlock(posL,posR,GameScene.DOOR_COLLIDER_DEPTH,false);
 			GameScene.instance.miniMap.SetVisitedCell(mapPosition.x,mapPosition.y,GameScene.MINIMAP_FLOOR_COLOR);
 
 			m_closed = false;

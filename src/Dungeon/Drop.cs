@@ -128,8 +128,7 @@ namespace Dungeon
             do
             {
                 Int2 searchPos = pos + s_searchPattern[i];
-				const int colliderMask = 20511;
-                if (searchPos != playerPos && (GameScene.tileManager.tileLayer.GetColliders(searchPos) & colliderMask) == 0)
+                if (searchPos != playerPos && (GameScene.tileManager.tileLayer.GetColliders(searchPos) & GameScene.MOVE_COLLIDER_MASK) == 0)
                 {
                     if (!s_dropPositions.ContainsKey(searchPos))
                     {
@@ -158,8 +157,7 @@ namespace Dungeon
 
         private static Found CheckDropPosition(Int2 pos, Content content, ref Int2 freePos, ref Drop treasureDrop)
         {
-            const int colliderMask = 20511;
-            if ((GameScene.tileManager.tileLayer.GetColliders(pos) & colliderMask) == 0)
+            if ((GameScene.tileManager.tileLayer.GetColliders(pos) & GameScene.MOVE_COLLIDER_MASK) == 0)
             {
                 if (!s_dropPositions.ContainsKey(pos))
                 {

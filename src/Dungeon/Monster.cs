@@ -200,7 +200,7 @@ namespace Dungeon
             float movePauseTimer = 0f;
             if (CheckUpdating(isUpdating, ref movePauseTimer))
             {
-                ProcessTurn(Time.deltaTime * 2.5f);
+                ProcessTurn(Time.deltaTime * Master.TURN_TIME_SCALE);
                 ColorStatBar(Color.red);
                 return true;
             }
@@ -211,7 +211,7 @@ namespace Dungeon
                 {
                     if (player.isMoving || player.isUpdating || GameScene.instance.lastAction != Action.NONE)
                     {
-                        ProcessTurn(Time.deltaTime * 2.5f);
+                        ProcessTurn(Time.deltaTime * Master.TURN_TIME_SCALE);
 
                         m_actionTarget = player;
                         if (StartNewAction(movePauseTimer))
@@ -487,9 +487,8 @@ namespace Dungeon
         {
             if (pos is MapPathStep)
             {
-                const ushort IMPASSABLE_COLLIDER = 20511;
                 ushort colliders = GameScene.tileManager.tileLayer.GetColliders((pos as MapPathStep).pos);
-                return (colliders & IMPASSABLE_COLLIDER) == 0;
+                return (colliders & GameScene.MOVE_COLLIDER_MASK) == 0;
             }
             return false;
         }

@@ -398,7 +398,7 @@ namespace Dungeon
         public MonsterLevelList() { }
 
         public int experienceMax { get { return m_experienceMax; } }
-        public int experienceBudget { get { return Mathf.FloorToInt(m_experienceBudget * 2f); } }
+        public int experienceBudget { get { return Mathf.FloorToInt(m_experienceBudget * Master.EXPERIENCE_BUDGET_SCALE); } }
         public int missionExperience { get { return m_missionExperience; } }
         public int missionGold { get { return m_missionGold; } }
 

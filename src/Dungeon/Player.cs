@@ -241,7 +241,7 @@ namespace Dungeon
 			updating = CheckUpdating(updating, ref progress);
 			
 			if (updating || forceProcess)
-				ProcessTurn(Time.deltaTime * 2.5f);
+				ProcessTurn(Time.deltaTime * Master.TURN_TIME_SCALE);
 			
 			return updating;
 		}

@@ -18,7 +18,7 @@ namespace Dungeon
 		
         public static void SetupFactory ()
 		{
-            s_resources = new PlunderResource<SkillAspect, SkillAspectData>(Factory, "Dungeon/Plunders/Skills");
+            s_resources = new PlunderResource<SkillAspect, SkillAspectData>(Factory, SkillAspectData.RESOURCE_FOLDER);
 			
 			Plunder.AddFactory (typeof(SkillAspect), typeof(SkillAspectData), s_resources);
 		}

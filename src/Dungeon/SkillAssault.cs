@@ -18,7 +18,7 @@ namespace Dungeon
 		
         public static void SetupFactory ()
 		{
-            s_resources = new PlunderResource<SkillAssault, SkillAssaultData>(Factory, "Dungeon/Plunders/Skills");
+            s_resources = new PlunderResource<SkillAssault, SkillAssaultData>(Factory, SkillAssaultData.RESOURCE_FOLDER);
 			
 			Plunder.AddFactory (typeof(SkillAssault), typeof(SkillAssaultData), s_resources);
 		}

@@ -98,8 +98,8 @@ namespace Dungeon
 			int layer = -1;
 			if(GameScene.tileManager.tileLayer.GetCells(location.position,ref cells))
 			{
-				if(cells[1].tile == role.tileOpen) { layer = 1; }
-				else if(cells[2].tile == role.tileOpen) { layer = 2; }
+				if(cells[GameScene.FURNITURE_DEPTH].tile == role.tileOpen) { layer = GameScene.FURNITURE_DEPTH; }
+				else if(cells[GameScene.ITEM_DEPTH].tile == role.tileOpen) { layer = GameScene.ITEM_DEPTH; }
 				else 
 				{
 					Debug.LogError("Stash on wrong tile: "+location.position+" != "+role.tileClosed);
@@ -203,7 +203,7 @@ namespace Dungeon
 
 			if(!m_stashAdded)
 			{
-				GameScene.tileManager.tileLayer.SetCollider(mapPosition,13,true);
+				GameScene.tileManager.tileLayer.SetCollider(mapPosition,GameScene.STASH_COLLIDER_DEPTH,true);
 				s_stashes.Add(this);
 				m_stashAdded = true;
 			}
@@ -231,7 +231,7 @@ namespace Dungeon
 		{
 			if(m_stashAdded)
 			{
-				GameScene.tileManager.tileLayer.SetCollider(mapPosition,13,false);
+				GameScene.tileManager.tileLayer.SetCollider(mapPosition,GameScene.STASH_COLLIDER_DEPTH,false);
 				s_stashes.Remove(this);
 				m_stashAdded = false;
 			}
