@@ -138,15 +138,14 @@ namespace Dungeon {
 		}
 		
 		protected bool CheckUpdating(bool updating, ref float overTime) {
-			bool active = true;
 			m_updating = updating;
 			if (this.destroyReady)
 				return m_updating;
 			if (m_attackTarget != null) {
-				m_updating |= active;
+				m_updating = true;
 				
 			} else if (m_attackIgnore) {
-				m_updating |= active;
+				m_updating = true;
 			}
 			if (m_shootEffect != null) {
 				if (m_attackTarget != null) {

@@ -99,8 +99,6 @@ namespace Dungeon
 
         public static bool UpdateAllButPlayer(Piece player)
         {
-            const bool updating = true;
-
             int index = 0;
             bool instanceUpdating = false;
             while (index < s_pieces.Count)
@@ -110,7 +108,7 @@ namespace Dungeon
                     ++index;
                 else if (piece.PieceUpdate())
                 {
-                    instanceUpdating |= updating;
+                    instanceUpdating = true;
                     ++index;
                 }
                 else if (piece.m_destroyQueued && piece.m_destroyReady)

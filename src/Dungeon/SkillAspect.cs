@@ -78,9 +78,9 @@ namespace Dungeon
 
 		bool SlotInterface.IsSlotAvailable (int level)
 		{
-            SkillAspectLevel staffLevel = m_data.GetAspectLevel(level);
+            SkillAspectLevel aspectLevel = m_data.GetAspectLevel(level);
 
-            return staffLevel != null && staffLevel.aspect != null && level >= staffLevel.level;
+            return aspectLevel != null && aspectLevel.aspect != null && level >= aspectLevel.level;
         }
 
 		SlotDisplay SlotInterface.GetSlotDisplay (int level)
@@ -90,16 +90,16 @@ namespace Dungeon
 			display.icon = m_data.plunder.uiSprite;
 			display.material = Master.instance.uiMaterial;
 
-            SkillAspectLevel staffLevel = m_data.GetAspectLevel(level);
-            if (staffLevel != null && staffLevel.aspect != null && staffLevel.aspect.slotDisplay)
-                display.aspect = staffLevel.aspect.iconSprite;
+            SkillAspectLevel aspectLevel = m_data.GetAspectLevel(level);
+            if (aspectLevel != null && aspectLevel.aspect != null && aspectLevel.aspect.slotDisplay)
+                display.aspect = aspectLevel.aspect.iconSprite;
             else
                 display.aspect = null;
 
-            if(staffLevel != null && staffLevel.coolDown > 0)
+            if(aspectLevel != null && aspectLevel.coolDown > 0)
             {
                 display.fill = m_coolDown.fill;
-                display.rate = "t" + staffLevel.coolDown;
+                display.rate = "t" + aspectLevel.coolDown;
             }
             else
             {
@@ -112,16 +112,16 @@ namespace Dungeon
 
 		string SlotInterface.GetSlotDetail (int level, Attributes attributes)
 		{
-            SkillAspectLevel staffLevel = m_data.GetAspectLevel(level);
+            SkillAspectLevel aspectLevel = m_data.GetAspectLevel(level);
 
             AspectInfo info = null;
             int skillLevel = -1;
             float coolDown = 0;
-            if (staffLevel != null)
+            if (aspectLevel != null)
             {
-                info = staffLevel.aspect;
-                skillLevel = staffLevel.level;
-                coolDown = staffLevel.coolDown;
+                info = aspectLevel.aspect;
+                skillLevel = aspectLevel.level;
+                coolDown = aspectLevel.coolDown;
             }
 
             SlotDetail detail = new SlotDetail(this, level, skillLevel, coolDown, true, m_data.description);
@@ -153,12 +153,12 @@ namespace Dungeon
 
         bool ActionInterface.ActionAvailable(Character actor, Attributes actorStats, Piece target, Attributes targetStats, out AssaultRollData rollData, out AssaultDamageData damageData)
         {
-			SkillAspectLevel staffLevel = m_data.GetAspectLevel(actor.level);
+			SkillAspectLevel aspectLevel = m_data.GetAspectLevel(actor.level);
 
             rollData = new AssaultRollData();
             damageData = new AssaultDamageData();
 
-            return staffLevel != null && staffLevel.aspect != null && actor.level >= staffLevel.level && !m_coolDown.cooling;
+            return aspectLevel != null && aspectLevel.aspect != null && actor.level >= aspectLevel.level && !m_coolDown.cooling;
         }
 
 		Piece.Action ActionInterface.UseAction(Character actor, Piece target)
@@ -169,12 +169,12 @@ namespace Dungeon
 				Debug.LogError ("Skill aspect cooling down: " + name);
 			else
 			{
-				SkillAspectLevel stewLevel = m_data.GetAspectLevel(actor.level);
-				if (stewLevel != null && stewLevel.aspect != null)
+				SkillAspectLevel aspectLevel = m_data.GetAspectLevel(actor.level);
+				if (aspectLevel != null && aspectLevel.aspect != null)
 				{
-					m_coolDown.Start (stewLevel.coolDown);
+					m_coolDown.Start (aspectLevel.coolDown);
 
-					actor.HandleAspectAction(stewLevel.aspect, m_data.animation, m_data.showTrail, m_data.audio);
+					actor.HandleAspectAction(aspectLevel.aspect, m_data.animation, m_data.showTrail, m_data.audio);
 
                     return Piece.Action.ACTION_QUIET;
 				}
