@@ -1,6 +1,6 @@
 namespace Dungeon
 {
-	// Layer arguments of TileManager.InitializeLevel for roads: the values a dungeon passes (Dungeon.cs)
+	// Layer arguments of TileManager.InitializeLevel for roads: the values a dungeon passes (DungeonData.cs)
 	public static class MapLayer
 	{
 		public const int LEVEL = 2;
