@@ -271,8 +271,8 @@ namespace Dungeon
         public List<EncounterData> GetEncounters(int level, ArenaInterface arena)
         {
             //get available encounters
-            int min = Mathf.Max(level - 2, arena.levelMin);
-            int max = Mathf.Min(level + 2, arena.levelMax);
+            int min = Mathf.Max(level - MissionData.LEVEL_RANGE, arena.levelMin);
+            int max = Mathf.Min(level + MissionData.LEVEL_RANGE, arena.levelMax);
             List<EncounterData> encounters = new List<EncounterData>();
             for (int entry = 0; entry < m_encounters.Count; ++entry)
             {

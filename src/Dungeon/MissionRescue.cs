@@ -97,8 +97,8 @@ namespace Dungeon {
 		}
 
 		public List<EncounterData> GetEncounters(int level, ArenaInterface arena) {
-			int levelMin = Mathf.Max(level - 2, arena.levelMin);
-			int levelMax = Mathf.Min(level + 2, arena.levelMax);
+			int levelMin = Mathf.Max(level - MissionData.LEVEL_RANGE, arena.levelMin);
+			int levelMax = Mathf.Min(level + MissionData.LEVEL_RANGE, arena.levelMax);
 			var filteredEncounters = new List<EncounterData>();
 			for (int i = 0; i < m_encounters.Count; ++i) {
 				var encounter = m_encounters[i];

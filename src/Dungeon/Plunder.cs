@@ -103,7 +103,7 @@ abstract public class Plunder {
         Sprite sprite = uiSprite;
         if (sprite != null) {
             SpriteCache cache = SpriteCache.SpritePool.TakeFrom(sprite.name, parent);
-            cache.Set(sprite, SpriteTile.TileLayer.defaultMaterial, Color.white, "Drop", 2);
+            cache.Set(sprite, SpriteTile.TileLayer.defaultMaterial, Color.white, Drop.DROP_LAYER, Drop.DROP_PLUNDER_ORDER);
             return cache;
         }
         return null;

@@ -39,7 +39,7 @@ namespace Dungeon
 		/// </summary>
 		public static void SetupFactory()
 		{
-			s_resources = new PlunderResource<Potion, PotionData>(Factory, "Dungeon/Plunders/Potions");
+			s_resources = new PlunderResource<Potion, PotionData>(Factory, PotionData.RESOURCE_FOLDER);
 			AddFactory(typeof(Potion), typeof(PotionData), s_resources);
 		}
 

@@ -38,7 +38,7 @@ namespace Dungeon
 		/// </summary>
 		public static void SetupFactory()
 		{
-			s_resources = new PlunderResource<QuestItem, QuestItemData>(Factory, "Dungeon/Plunders/QuestItems");
+			s_resources = new PlunderResource<QuestItem, QuestItemData>(Factory, QuestItemData.RESOURCE_FOLDER);
 			AddFactory(typeof(QuestItem), typeof(QuestItemData), s_resources);
 		}
 

@@ -29,7 +29,7 @@ namespace Dungeon
 		/// </summary>
 		public static void SetupFactory()
 		{
-			s_resources = new PlunderResource<Ring, RingData>(Factory, "Dungeon/Plunders/Rings");
+			s_resources = new PlunderResource<Ring, RingData>(Factory, RingData.RESOURCE_FOLDER);
 			AddFactory(typeof(Ring), typeof(RingData), s_resources);
 		}
 

@@ -39,7 +39,7 @@ namespace Dungeon
 		/// </summary>
 		public static void SetupFactory()
 		{
-			s_resources = new PlunderResource<Scroll, ScrollData>(Factory, "Dungeon/Plunders/Scrolls");
+			s_resources = new PlunderResource<Scroll, ScrollData>(Factory, ScrollData.RESOURCE_FOLDER);
 			AddFactory(typeof(Scroll), typeof(ScrollData), s_resources);
 		}
 
