@@ -88,14 +88,13 @@ public class HelmetData : ScriptableObject, SlotInterface  {
     }
 
     SlotDisplay SlotInterface.GetSlotDisplay(int level) {
-        var display = new SlotDisplay() {
+        return new SlotDisplay() {
             icon = m_base.plunder.uiSprite,
             material = m_boost != null ? this.m_boost.aspectAnim.uiMaterial : Master.instance.uiMaterial,
             fill = 1f,
             aspect = null,
             rate = m_boost != null ? "+" + this.m_boost.bonus : string.Empty
         };
-        return display;
     }
 
     string SlotInterface.GetSlotDetail(int level, Attributes attributes) {
@@ -167,7 +166,7 @@ public class HelmetList : ScriptableObject, SlotListInterface {
             }
 
             if (!exists) {
-                list.Add(helmet as SlotInterface);
+                list.Add(helmet);
             }
         }
 

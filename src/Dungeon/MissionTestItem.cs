@@ -21,8 +21,7 @@ namespace Dungeon {
 		}
 
 		public override Reward GetReward(VocationData vocation, MissionData.View view) {
-			var reward = m_mission.GetReward(this.level, vocation, view);
-			return reward;
+			return m_mission.GetReward(this.level, vocation, view);
 		}
 
 		public override MissionTracker GetTracker() {

@@ -236,9 +236,9 @@ public class LevelContent {
     public void AddPlunder(List<ScriptableObject> stores) {
         for (float whole=m_potionChance; whole>0f; whole-=1f) {
             if ((whole >= 1f) || (whole >= UnityEngine.Random.Range(0f, 1f))) {
-                var head = UnityEngine.Object.Instantiate(Master.instance.emptyPotion); // clone
-                head.Initialize(1);
-                stores.Add(head);
+                var potion = UnityEngine.Object.Instantiate(Master.instance.emptyPotion); // clone
+                potion.Initialize(1);
+                stores.Add(potion);
             }
         }
 
@@ -289,7 +289,7 @@ public class PlunderList : ScriptableObject {
                             }
                         }
                     } else {
-                        Debug.LogError("Level plunder item invalid: " + ((SlotInterface)item).slotDisplayName);
+                        Debug.LogError("Level plunder item invalid: " + item.slotDisplayName);
                     }
                 }
             } else {

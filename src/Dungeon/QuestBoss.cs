@@ -27,18 +27,18 @@ namespace Dungeon {
 		/// Denizen will always be first entry in locations List.
 		/// </remarks>
 		public int Populate(List<FunTileCore.RoleLocation> locations, List<MonsterEntry> overflow, out Piece primary) {
-			int encounter = 0;
-			primary = m_denizens.PopulateLeader(locations, null, ref encounter);															// asserts encounter unexpected
+			int populated = 0;
+			primary = m_denizens.PopulateLeader(locations, null, ref populated);															// asserts encounter unexpected
 			if (primary != null) {
-				encounter++;
+				populated++;
 			} else {
 				Debug.LogError("Quest has no boss: " + this.name);
 			}
-			int escortEncounter = -1;
+			int experienceBudget = -1;
 			RoleMonster.GetLocations(Monster.Role.MONSTER, locations);
-			encounter += m_denizens.PopulateBrutes(locations, ref escortEncounter, overflow);
-			encounter += m_denizens.PopulateHorde(locations, ref escortEncounter, overflow);
-			return encounter;
+			populated += m_denizens.PopulateBrutes(locations, ref experienceBudget, overflow);
+			populated += m_denizens.PopulateHorde(locations, ref experienceBudget, overflow);
+			return populated;
 		}
 
 		public Reward GetReward(VocationData vocation, QuestData.View view) {

@@ -49,8 +49,7 @@ namespace Dungeon
             RodentModel model = m_species.InstantiateModel();
             model.SetLayer("Small");
 
-            RodentInstance monster = new RodentInstance(entry, named, this, model);
-            return monster;
+            return new RodentInstance(entry, named, this, model);
         }
 
         public Attributes GetTraits()

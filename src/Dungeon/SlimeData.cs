@@ -51,8 +51,7 @@ namespace Dungeon
             SlimeModel model = m_species.InstantiateModel();
             model.SetLayer("Small");
 
-            SlimeInstance monster = new SlimeInstance(entry, named, this, model);
-            return monster;
+            return new SlimeInstance(entry, named, this, model);
         }
 
         public Attributes GetTraits()
