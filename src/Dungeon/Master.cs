@@ -1032,7 +1032,7 @@ namespace Dungeon {
 
         public void WriteFolioSave() {
             if(m_folioSave != null) {
-                string path = Application.persistentDataPath + "/folio.txt";
+                string path = Application.persistentDataPath + "/" + FolioSave.FILE_NAME;
 
                 try {
                     XmlDocument xml = new XmlDocument();
@@ -1368,7 +1368,7 @@ namespace Dungeon {
         }
 
         private void LoadFolio() {
-            string path = Application.persistentDataPath + "/folio.txt";
+            string path = Application.persistentDataPath + "/" + FolioSave.FILE_NAME;
 
             if(!FileHelper.FileExists(path)) {
                 Debug.Log("Deserialize folio not found");

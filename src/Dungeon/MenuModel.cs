@@ -66,7 +66,7 @@ namespace Dungeon
         {
             m_readyActions = new ReadyAction[m_readyModels.Length];
 
-            m_swapSide = (PlayerPrefs.GetInt(MENU_SWAP_PREF_KEY, 0) == 0) ? false : true;
+            m_swapSide = PlayerPrefs.GetInt(MENU_SWAP_PREF_KEY, 0) != 0;
             if (m_swapSide)
             {
                 SetMenuSwap();
