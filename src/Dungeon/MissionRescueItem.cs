@@ -46,7 +46,7 @@ namespace Dungeon {
 		}
 
 		public override Reward GetReward(VocationData vocation, MissionData.View view) {
-			return m_mission.GetReward(this.level, vocation, view, new MissionData.SubstituteDelegate(SubstituteTokens));
+			return m_mission.GetReward(this.level, vocation, view, SubstituteTokens);
 		}
 
 		public override MissionTracker GetTracker() {
